@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Reward claim popup; claim3X runs only after a rewarded ad reports success, except in Development

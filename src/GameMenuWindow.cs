@@ -748,9 +748,9 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         newPlayerHelpInfo3.text = "选择一个新的武器";
         yield return StartCoroutine(WaitTouch(2, () => step1_3_2.onValueChanged.Invoke(true), "Step2", false));
         newPlayerHelpInfo3.text = "升级武器攻击范围";
-        yield return StartCoroutine(WaitTouch(2, () => fireDamageButton.onClick.Invoke(), "Step3", false));
+        yield return StartCoroutine(WaitTouch(2, () => secondWeaponParaAButton.onClick.Invoke(), "Step3", false));
         newPlayerHelpInfo3.text = "升级武器攻击伤害";
-        yield return StartCoroutine(WaitTouch(2, () => fireDamageButton.onClick.Invoke(), "Step4", false));
+        yield return StartCoroutine(WaitTouch(2, () => secondWeaponParaBButton.onClick.Invoke(), "Step4", false));
 
         step1_3.onValueChanged.Invoke(false);
         newPlayerHelp3.gameObject.SetActive(false);

@@ -2,12 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using TJConfigRes;
-using TJDownloader;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions.ColorPicker;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -76,7 +76,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         if (LockState_Move.Count > 0)
             return;
         textHP.transform.rotation = Quaternion.identity;
-        transform.Translate(MoveDir * Time.deltaTime * SpeedCur);
+        transform.Translate(MoveDir * Time.deltaTime * SpeedCur, Space.World);
         transform.Rotate(Vector3.forward * moveDir.x * Time.deltaTime * roP);
     }
 

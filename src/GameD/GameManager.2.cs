@@ -128,6 +128,7 @@ namespace GameD
             Default =0,
             NoCommonEffect=1,
             FlyMoney=2,
+            FlyMoney2=4,
         }
 
         public event Action<ulong,MoneyEffect,MoneyChangePara> MoneyChange;

@@ -1,0 +1,88 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The wingman: flies to Player.wingmanPos and fires with the player while loginStateOn; leaves
+/// when InGameStateOn is set false.
+/// </summary>
+public class AIPlayer : MonoBehaviour
+{
+    public Transform FirePoint;
+    /// <summary>
+    /// Seconds spent beside the player; a negative value (a new wingman buff) calls a leaving
+    /// wingman back.
+    /// </summary>
+    public float tStill;
+    public bool loginStateOn;
+
+    const float moveDuring = 0.5f;
+
+    bool inGameState;
+    public bool InGameStateOn
+    {
+        get => inGameState;
+        set
+        {
+            if (inGameState == value)
+                return;
+            inGameState = value;
+            loginStateOn = false;
+            StopAllCoroutines();
+            StartCoroutine(value ? JoinProcess() : LeaveProcess());
+        }
+    }
+
+    void Start()
+    {
+        InGameStateOn = true;
+    }
+
+    void Update()
+    {
+        if (tStill < 0)
+        {
+            tStill = 0;
+            InGameStateOn = true;
+        }
+        else if (loginStateOn)
+        {
+            tStill += Time.deltaTime;
+        }
+    }
+
+    void LateUpdate()
+    {
+        if (loginStateOn)
+            transform.position = SingleMono<Player>.Instance.wingmanPos.position;
+    }
+
+    IEnumerator JoinProcess()
+    {
+        var from = transform.position;
+        float t = 0;
+        while (t < moveDuring)
+        {
+            yield return null;
+            t += Time.deltaTime;
+            transform.position = Vector3.Lerp(from, SingleMono<Player>.Instance.wingmanPos.position, t / moveDuring);
+        }
+        loginStateOn = true;
+    }
+
+    IEnumerator LeaveProcess()
+    {
+        var from = transform.position;
+        var to = from;
+        // Off the top of the screen.
+        var yRange = SingleMono<GameArea>.Instance.yRangeWorld;
+        to.y = yRange.y + (yRange.y - yRange.x) * 0.2f;
+        float t = 0;
+        while (t < moveDuring)
+        {
+            yield return null;
+            t += Time.deltaTime;
+            transform.position = Vector3.Lerp(from, to, t / moveDuring);
+        }
+        Destroy(gameObject);
+    }
+}

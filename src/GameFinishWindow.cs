@@ -1,0 +1,69 @@
+using System.Collections;
+using System.Linq;
+using GameD;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shown on a pass and on a fail: the level's coins go into the save; ToMenu goes back to the menu,
+/// through the random gift on every few passes.
+/// </summary>
+public class GameFinishWindow : GameWindowBase<GameFinishWindow>
+{
+    public Text titleText, moneyText;
+
+    Coroutine toMenuProcess_ins;
+
+    public override void Show(WindowAniType? effectAni = null)
+    {
+        base.Show(effectAni);
+        toMenuProcess_ins = null;
+        var gm = SingleMono<GameManager>.Instance;
+        titleText.text = gm.gameFin == true ? "闯关成功" : "闯关失败";
+        moneyText.text = NumberT.NumberToSort(gm.moneyCurCurLevel);
+        gm.saveData.MoneyAddWithEffect(gm.moneyCurCurLevel, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara
+        {
+            beginPos = moneyText.transform.position,
+            beginPosIsScreenPos = true,
+            effectCount = 20,
+        });
+        gm.saveData.Save();
+    }
+
+    public void ToMenu()
+    {
+        // A second click while the gift runs does nothing.
+        if (toMenuProcess_ins != null)
+            return;
+        toMenuProcess_ins = StartCoroutine(ToMenuProcess());
+    }
+
+    IEnumerator ToMenuProcess()
+    {
+        var gm = SingleMono<GameManager>.Instance;
+        if (gm.gameFin == true)
+        {
+            gm.RandomGiftProcess.x += 1;
+            if (gm.RandomGiftProcess.x >= gm.RandomGiftProcess.y)
+            {
+                gm.RandomGiftProcess.x = 0;
+                yield return SingleMono<GameRandomGiftWindow>.Instance.Process();
+            }
+        }
+        gm.ToMenu();
+        var menu = SingleMono<GameMenuWindow>.Instance;
+        menu.StartCoroutine(NewPlayerHelps(menu));
+    }
+
+    /// <summary>
+    /// The upgrade tutorial, then the weapon tutorial once a secondary weapon can be had; each
+    /// guards itself against running twice.
+    /// </summary>
+    static IEnumerator NewPlayerHelps(GameMenuWindow menu)
+    {
+        yield return menu.NewPlayerHelpProcess();
+        var unlock = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.Min(q => q.unlockLevel);
+        if (SingleMono<GameManager>.Instance.saveData.curLevel >= unlock)
+            yield return menu.NewPlayerHelpProcess3();
+    }
+}

@@ -1,0 +1,37 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// A secondary weapon's toggle in the menu; turning it on selects the weapon once its level is
+/// reached.
+/// </summary>
+public class GameMenuSecondWeaponItem : MonoBehaviour
+{
+    public string weaponName;
+    public SecondWeaponBase secondWeaponPrefab;
+
+    Toggle toggle;
+
+    void Awake()
+    {
+        toggle = GetComponent<Toggle>();
+        toggle.onValueChanged.AddListener(OnValueChanged);
+    }
+
+    void OnValueChanged(bool on)
+    {
+        if (!on)
+            return;
+        var w2 = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.First(q => q.weaponName == weaponName);
+        if (SingleMono<GameManager>.Instance.saveData.curLevel >= w2.unlockLevel)
+        {
+            SingleMono<GameMenuWindow>.Instance.SelectSecondWeapon(weaponName);
+        }
+        else
+        {
+            SingleMono<ShowInfo>.Instance.Show($"第{w2.unlockLevel}关解锁");
+            toggle.isOn = false;
+        }
+    }
+}

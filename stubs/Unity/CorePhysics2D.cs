@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine (UnityEngine): 2D physics reduced to box overlap and the collision messages. Not the real engine.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine;
+
+/// <summary>An axis-aligned box, size times |lossyScale|, centred on the object's world position.</summary>
+public class BoxCollider2D : Behaviour
+{
+    public Vector2 size = Vector2.one;
+}
+
+public class Collision2D
+{
+    internal Collision2D(GameObject other)
+    {
+        gameObject = other;
+    }
+
+    public GameObject gameObject { get; }
+}
+
+/// <summary>Overlapping pairs of active enabled colliders on different objects: both objects get
+/// OnCollisionEnter2D, then OnCollisionStay2D each frame, and OnCollisionExit2D when they part.</summary>
+static class Physics2DWorld
+{
+    internal static Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)> contacts = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
+
+    internal static void Step()
+    {
+        var live = new List<BoxCollider2D>();
+        foreach (var b in Engine.behaviours)
+        {
+            if (b is BoxCollider2D box && box.isActiveAndEnabled)
+                live.Add(box);
+        }
+        var now = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
+        for (int i = 0; i < live.Count; i++)
+        {
+            for (int j = i + 1; j < live.Count; j++)
+            {
+                if (!ReferenceEquals(live[i].gameObject, live[j].gameObject) && Overlap(live[i], live[j]))
+                    now[(live[i].id, live[j].id)] = (live[i], live[j]);
+            }
+        }
+        foreach (var pair in contacts)
+        {
+            if (!now.ContainsKey(pair.Key))
+                Deliver(pair.Value, "OnCollisionExit2D");
+        }
+        var before = contacts;
+        contacts = now;
+        foreach (var pair in now)
+            Deliver(pair.Value, before.ContainsKey(pair.Key) ? "OnCollisionStay2D" : "OnCollisionEnter2D");
+    }
+
+    static void Deliver((BoxCollider2D a, BoxCollider2D b) pair, string message)
+    {
+        Engine.SendToObject(pair.a.gameObject, message, new Collision2D(pair.b.gameObject));
+        Engine.SendToObject(pair.b.gameObject, message, new Collision2D(pair.a.gameObject));
+    }
+
+    static bool Overlap(BoxCollider2D a, BoxCollider2D b)
+    {
+        Vector3 pa = a.transform.position, pb = b.transform.position, sa = a.transform.lossyScale, sb = b.transform.lossyScale;
+        return Math.Abs(pa.x - pb.x) < (Math.Abs(a.size.x * sa.x) + Math.Abs(b.size.x * sb.x)) / 2
+            && Math.Abs(pa.y - pb.y) < (Math.Abs(a.size.y * sa.y) + Math.Abs(b.size.y * sb.y)) / 2;
+    }
+}
