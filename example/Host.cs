@@ -27,6 +27,10 @@ public class ParticleStopDestroy : MonoBehaviour
 public static class Host
 {
     public const float FrameTime = 1f / 30;
+    /// <summary>
+    /// The project's physics layers: viruses pass through each other, and so do bullets.
+    /// </summary>
+    const int VirusLayer = 8, BulletLayer = 9;
 
     /// <summary>
     /// The scene's root objects, in activation order.
@@ -108,13 +112,18 @@ public static class Host
 
     static void BuildGameArea(Camera cam)
     {
+        Physics2D.IgnoreLayerCollision(VirusLayer, VirusLayer);
+        Physics2D.IgnoreLayerCollision(BulletLayer, BulletLayer);
         var ga = Root("GameArea").AddComponent<GameArea>();
         var t = ga.transform;
         ga.gameCamera = cam;
         ga.PlayerEnterPoint = Go("PlayerEnterPoint", t, 0, -14).transform;
         ga.PlayerOpenUIPoint = Go("PlayerOpenUIPoint", t, 0, 1).transform;
-        ga.sideWallL = Wall(t, "WallL", "WallSide", new Vector2(1, 0), new Vector2(1, 40));
-        ga.sideWallR = Wall(t, "WallR", "WallSide", new Vector2(-1, 0), new Vector2(1, 40));
+        // The side walls end below the top wall, so a virus in a top corner touches one wall at a time.
+        ga.sideWallL = Wall(t, "WallL", "WallSide", new Vector2(1, 0), new Vector2(1, 29));
+        ga.sideWallR = Wall(t, "WallR", "WallSide", new Vector2(-1, 0), new Vector2(1, 29));
+        ga.sideWallL.SetPostionY(-5.5f);
+        ga.sideWallR.SetPostionY(-5.5f);
         ga.WallU = Wall(t, "WallU", "WallU", new Vector2(0, -1), new Vector2(40, 2));
         ga.WallD = Wall(t, "WallD", "WallD", new Vector2(0, 1), new Vector2(40, 1));
         ga.sideWallOffset = 0.5f;
@@ -174,6 +183,7 @@ public static class Host
     static GameObject Bullet(string name, float damageP, bool gold, float hpOver)
     {
         var g = Go(name, null);
+        g.layer = BulletLayer;
         g.AddComponent<SpriteRenderer>();
         g.AddComponent<Move_Simple>().speed = 25;
         var c = g.AddComponent<Collision_Bullet>();
@@ -188,6 +198,7 @@ public static class Host
     static VirusCommon VirusPrefab()
     {
         var g = Go("Virus", null);
+        g.layer = VirusLayer;
         var v = g.AddComponent<VirusCommon>();
         v.SizeLevelNode = Go("SizeLevelNode", g.transform).transform;
         v.srBody = Comp<SpriteRenderer>(v.SizeLevelNode, "Body");
@@ -227,6 +238,7 @@ public static class Host
     {
         var g = Go(name, weapon);
         g.SetActive(false);
+        g.layer = BulletLayer;
         g.AddComponent<SpriteRenderer>();
         g.AddComponent<Move_Simple>().speed = speed;
         var c = g.AddComponent<Collision_Bullet>();
@@ -237,6 +249,7 @@ public static class Host
         if (boomSize > 0)
         {
             boom = Comp<CollisionBase>(g.transform, "Boom");
+            boom.gameObject.layer = BulletLayer;
             boom.gameObject.AddComponent<BoxCollider2D>().size = Vector2.one * boomSize;
         }
         return g;

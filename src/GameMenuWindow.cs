@@ -88,6 +88,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         base.Close(effectAni);
         GetComponentInChildren<VELMENEX.SDK.redsystem.ChannelPromo3>(true)?.HideBoard();
+        Ads.Instance.Close();
     }
 
     public void ClickPlay()
@@ -391,6 +392,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     public override void Show(WindowAniType? effectAni = null)
     {
         base.Show(effectAni);
+        Ads.Instance.Show();
         FreshFireDamage();
         FreshFireSpeed();
         FreshCoinValue();

@@ -20,7 +20,27 @@ public class Collision2D
     public GameObject gameObject { get; }
 }
 
-/// <summary>Overlapping pairs of active enabled colliders on different objects: both objects get
+/// <summary>The project's layer collision matrix: all layers collide unless ignored.</summary>
+public static class Physics2D
+{
+    static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+    public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+    {
+        var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+        if (ignore)
+            ignored.Add(key);
+        else
+            ignored.Remove(key);
+    }
+
+    internal static bool Collide(GameObject a, GameObject b)
+    {
+        return !ignored.Contains((Math.Min(a.layer, b.layer), Math.Max(a.layer, b.layer)));
+    }
+}
+
+/// <summary>Overlapping pairs of active enabled colliders on different objects whose layers collide: both objects get
 /// OnCollisionEnter2D, then OnCollisionStay2D each frame, and OnCollisionExit2D when they part.</summary>
 static class Physics2DWorld
 {
@@ -39,7 +59,7 @@ static class Physics2DWorld
         {
             for (int j = i + 1; j < live.Count; j++)
             {
-                if (!ReferenceEquals(live[i].gameObject, live[j].gameObject) && Overlap(live[i], live[j]))
+                if (!ReferenceEquals(live[i].gameObject, live[j].gameObject) && Physics2D.Collide(live[i].gameObject, live[j].gameObject) && Overlap(live[i], live[j]))
                     now[(live[i].id, live[j].id)] = (live[i], live[j]);
             }
         }
