@@ -19,7 +19,7 @@ public static class Engine
 
     public static bool quitRequested { get; internal set; }
 
-    /// <summary>One frame: input, time, collisions, Start, Update, Invokes, coroutines, animators, LateUpdate, Destroys.</summary>
+    /// <summary>One frame: input, time, Start, collisions, Update, Invokes, coroutines, animators, LateUpdate, Destroys.</summary>
     public static void Step(float deltaTime)
     {
         Input.NewFrame();
@@ -28,7 +28,6 @@ public static class Engine
         Time.deltaTime = deltaTime * Time.timeScale;
         Time.time += Time.deltaTime;
         Time.unscaledTime += deltaTime;
-        Physics2DWorld.Step();
         foreach (var b in behaviours.ToArray())
         {
             if (b is MonoBehaviour mb && !mb.started && mb.awoken && mb.isActiveAndEnabled)
@@ -38,6 +37,7 @@ public static class Engine
                     mb.StartCoroutine(routine);
             }
         }
+        Physics2DWorld.Step();
         RunScripts("Update");
         foreach (var i in invokes.FindAll(i => i.due <= Time.time + Epsilon))
         {

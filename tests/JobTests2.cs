@@ -1,0 +1,268 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using BelviNia.TJAndroid.TJMiniAd;
+using UnityEngine;
+using Xunit;
+using Paid = VELMENEX.DevKit.EventType;
+
+/// <summary>Jobs 11-20 of GAPS.md section 6, played through the scene as a user would.</summary>
+public class JobTests2 : SceneTest
+{
+    /// <summary>Runs the game in half-second steps until the condition holds or the time is up.</summary>
+    static bool Until(Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f)
+        {
+            Wait(0.5f);
+        }
+        return done();
+    }
+
+    /// <summary>A strong ship plays one level with the finger held down, up to the finish screen.</summary>
+    static void PlayLevel()
+    {
+        Save.dLv_fireDamage = Math.Max(Save.dLv_fireDamage, 30);
+        Save.newPlayerHelpFin = true;
+        Input.SetTouch(new Vector2(360, 260));
+        Assert.True(Click("ClickPlay"));
+        Assert.True(Until(() => Shown("FinishTitle") != null, 120), "level not over; viruses left at "
+            + string.Join(" ", Creater.Instance.virusesLive.Select(v => $"({v.transform.position.x:0.#}, {v.transform.position.y:0.#})")));
+        Assert.Equal("闯关成功", Shown("FinishTitle"));
+    }
+
+    [Fact]
+    public void Job11_PassesGoBackToMenuThroughRatingPromptAndEveryFifthARandomGift()
+    {
+        Save.curLevel = 9;
+        PlayLevel();
+        Assert.True(Click("ToMenu"));
+        Wait(1);
+        Assert.Equal("10", Shown("LevelCur"));
+        Assert.NotNull(Shown("MarkInfo"));
+        Assert.True(Click("Mark"));
+        Assert.True(Save.marked);
+        Assert.Contains("[RateApp] open store page: unknown", Log);
+
+        for (int pass = 2; pass <= 4; pass++)
+        {
+            PlayLevel();
+            Assert.True(Click("ToMenu"));
+            Wait(1);
+            Assert.Null(Shown("GiftMultiple"));
+            Assert.NotNull(Shown("LevelCur"));
+        }
+        PlayLevel();
+        var money = Save.Money;
+        Assert.True(Click("ToMenu"));
+        Wait(0.5f);
+        ulong times = ulong.Parse(Shown("GiftMultiple").Substring(1));
+        Wait(2);
+        Assert.Equal(money + GameManager.Instance.moneyCurCurLevel * times, Save.Money);
+        Assert.True(Until(() => Shown("GiftMultiple") == null && Shown("LevelCur") == "14", 6));
+    }
+
+    [Fact]
+    public void Job12_ShopGivesGemsOnlyForPaidPurchasesAndRestoresPendingOnesAtStart()
+    {
+        var gems = Save.Money2;
+        Assert.True(Click("ToGameShop"));
+        Assert.True(Click("BuyRuby0"));
+        Assert.Contains("[TJIap] purchase _ruby3: 不发奖励", Log);
+        Assert.Equal(gems, Save.Money2);
+
+        TJIap.purchaseAnswer = Paid.发放奖励;
+        Assert.True(Click("BuyRuby0"));
+        Assert.Equal(gems + 30, Save.Money2);
+        Assert.Equal("获得了钻石", Shown("Info"));
+
+        TJIap.pending.Add(new TJIap.Param { product = VELMENEX.DM.Product._ruby5 });
+        Start();
+        Assert.Equal(gems + 30 + 55, Save.Money2);
+        Assert.Empty(TJIap.pending);
+    }
+
+    [Fact]
+    public void Job13_VipClaimsItsDailyGiftOncePerDay()
+    {
+        Save.VIPEndDay = DateTime.Now.DayOfYear + 3;
+        var gems = Save.Money2;
+        var energy = Save.Energy;
+        Assert.True(Click("ToVIPWindow"));
+        Assert.Equal("VIP三日卡剩余天数:3", Shown("VIPLeftDays"));
+        Assert.Equal("领取", Shown("ClaimVIPText"));
+        Assert.True(Click("ClaimVIP"));
+        Assert.Equal(gems + 5, Save.Money2);
+        Assert.Equal(energy + 20, Save.Energy);
+        Assert.Null(Shown("ClaimVIPText"));
+
+        Start();
+        Assert.True(Click("ToVIPWindow"));
+        Assert.Equal("已领取", Shown("ClaimVIPText"));
+        Assert.True(Click("ClaimVIP"));
+        Assert.Equal("今日已领取", Shown("Info"));
+        Assert.Equal(gems + 5, Save.Money2);
+    }
+
+    [Fact]
+    public void Job14_DayGiftOffersAfterAFailAtLevelTenAndGivesGemsAndEnergyWhenPaid()
+    {
+        Save.curLevel = 10;
+        Assert.True(Click("ClickPlay"));
+        Wait(1);
+        Assert.True(Click("ToMenu"));
+        Assert.True(Until(() => Shown("FinishTitle") == "闯关失败", 10));
+        Assert.True(Click("ToMenu"));
+        Wait(1);
+        Assert.NotNull(Shown("DayGiftInfo"));
+
+        TJIap.purchaseAnswer = Paid.发放奖励;
+        var gems = Save.Money2;
+        var energy = Save.Energy;
+        Assert.True(Click("Buy"));
+        Assert.Contains("[TJIap] purchase _Day1: 发放奖励", Log);
+        Assert.Equal(gems + 60, Save.Money2);
+        Assert.Equal(energy + 50, Save.Energy);
+        Assert.Null(Shown("DayGiftInfo"));
+    }
+
+    [Fact]
+    public void Job15_WatchedAdGivesGemsAndHidesTheBuyButtonForItsCooldown()
+    {
+        var gems = Save.Money2;
+        Assert.True(Click("OpenBuyMoney2Window"));
+        TJAds.rewardAnswer = TJ.DevKit.EventType.发放奖励;
+        Assert.True(Click("WatchAd"));
+        Assert.Equal(gems + 5, Save.Money2);
+        Assert.Null(Shown("BuyMoney2Info"));
+        Assert.False(Click("OpenBuyMoney2Window"));
+        Wait(19);
+        Assert.False(Click("OpenBuyMoney2Window"));
+        Wait(2);
+        Assert.True(Click("OpenBuyMoney2Window"));
+    }
+
+    [Fact]
+    public void Job16_SettingsAreSavedAndVirusDeathsVibrateOnlyWithShakeOn()
+    {
+        Assert.True(Click("ShowSetting"));
+        Assert.True(Click("Shake"));
+        Assert.True(Click("Voice"));
+        Assert.False(GameManager.Instance.audioSourceBgm.isPlaying);
+        Assert.True(Click("CloseSetting"));
+        PlayLevel();
+        Assert.DoesNotContain("[Vibrator]", Log);
+
+        Start();
+        Assert.False(Save.ShakeOn);
+        Assert.False(Save.VoiceOn);
+        Assert.True(Click("ShowSetting"));
+        Assert.True(Click("Shake"));
+        Assert.True(Save.ShakeOn);
+        PlayLevel();
+        Assert.Contains("[Vibrator] vibrate 20 ms", Log);
+    }
+
+    [Fact]
+    public void Job17_AfterTheFirstGameTheUpgradeThenTheWeaponTutorialPressTheirButtons()
+    {
+        Save.Money = 100000;
+        Save.dLv_fireSpeed = 5;
+        PlayLevel();
+        Assert.True(Click("ToMenu"));
+        Wait(1);
+        Assert.Equal("点击这里升级火力", Shown("HelpInfo"));
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(Click("HelpStep"));
+            Wait(0.2f);
+        }
+        Assert.Null(Shown("HelpInfo"));
+        Assert.Equal(6, Save.dLv_fireSpeed);
+        Assert.Equal(31, Save.dLv_fireDamage);
+
+        Assert.Equal("点击这里更换武器", Shown("HelpInfo3"));
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.True(Click("HelpStep3"));
+            Wait(0.2f);
+        }
+        Assert.Null(Shown("HelpInfo3"));
+        var weapon = Save.dlv_secondWeaponPara.Single(q => q.weaponName == Save.curSelectWeapon2);
+        Assert.Equal((2, 2), (weapon.paraLvA, weapon.paraLvB));
+        Assert.Equal(31, Save.dLv_fireDamage);
+    }
+
+    [Fact]
+    public void Job18_AdPayAndInternalToolVisibilityPromoIconAndBackKeyQuits()
+    {
+        Assert.False(Click("TestPassLevel"));
+        Assert.False(Click("AdsClick"));
+        TJAds.freeAd = true;
+        TJMain.Instance.readyIcon = new TJDataItem { url = "promo://next-game" };
+        Wait(1);
+        Assert.True(Click("AdsClick"));
+        Assert.Contains("[TJMain] open promo://next-game", Log);
+        Assert.True(Click("ToGameShop"));
+        Assert.False(Click("AdsClick"));
+
+        Engine.Reset();
+        Host.Build();
+        GameManager.Instance.gamePayOn = false;
+        GameManager.Instance.adsButtonHideMode = GameManager.AdsButtonHideMode.AlwaysHide;
+        Host.Step();
+        Assert.False(Click("ToGameShop"));
+        Assert.False(Click("OpenBuyMoney2Window"));
+        Assert.NotNull(Shown("LevelCur"));
+
+        Input.SetKey(KeyCode.Escape, true);
+        Host.Step();
+        Assert.True(Engine.quitRequested);
+    }
+
+    [Fact]
+    public void Job19_MenuPreviewShootsDecorationsShuffleAndClicksSound()
+    {
+        var menu = GameMenuWindow.Instance.transform;
+        Wait(1);
+        var bullets = menu.Find("ShipPreview").GetComponentsInChildren<Bullet_ani>();
+        Assert.NotEmpty(bullets);
+        Wait(2);
+        Assert.True(bullets[0] == null);
+        Assert.InRange(menu.Find("ShipPreview").GetComponentsInChildren<Bullet_ani>().Length, 1, 6);
+
+        var decos = new[] { "Deco0", "Deco1", "Deco2" }.Select(n => menu.Find("Decorations/" + n)).ToArray();
+        var start = decos.Select(d => d.position).ToArray();
+        Assert.True(Until(() => decos.Where((d, i) => Vector2.Distance(d.position, start[i]) > 0.01f).Any(), 5));
+
+        var oneShot = typeof(AudioSource).GetField("oneShotClip", BindingFlags.NonPublic | BindingFlags.Instance);
+        var source = GameManager.Instance.audioSource;
+        Assert.Null(oneShot.GetValue(source));
+        Assert.True(Click("ShowSetting"));
+        Assert.Equal("click", ((AudioClip)oneShot.GetValue(source)).name);
+    }
+
+    [Fact]
+    public async Task Job20_UdpListenerLogsAReceivedBroadcast()
+    {
+        Engine.Reset();
+        Host.Build(true);
+        // The listener's first frame blocks until a datagram arrives.
+        var frame = Task.Run(Host.Step);
+        using (var udp = new UdpClient())
+        {
+            var data = Encoding.ASCII.GetBytes("hello ship");
+            for (int i = 0; i < 50 && await Task.WhenAny(frame, Task.Delay(100)) != frame; i++)
+            {
+                udp.Send(data, data.Length, "127.0.0.1", 11000);
+            }
+        }
+        Assert.True(await Task.WhenAny(frame, Task.Delay(1000)) == frame, Log);
+        Assert.Contains("Waiting for broadcast", Log);
+        Assert.Contains("Received broadcast from 127.0.0.1:", Log);
+        Assert.Contains(" hello ship", Log);
+    }
+}
