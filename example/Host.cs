@@ -83,9 +83,10 @@ public static class Host
         bac.AddComponent<Animator>();
         bac.AddComponent<GameBac>();
 
-        BuildGameArea(cam);
+        var area = BuildGameArea(cam);
         BuildPlayer();
-        var creater = Root("Creater").AddComponent<Creater>();
+        // The viruses live under the game area, so they shake with its walls.
+        var creater = Go("Creater", area.transform).AddComponent<Creater>();
         creater.virusPrefab = VirusPrefab();
         creater.bornDelta = 1.5f;
         for (int i = 0; i < cfg.toolItems.Length && i < 10; i++)
@@ -110,7 +111,7 @@ public static class Host
         }
     }
 
-    static void BuildGameArea(Camera cam)
+    static GameArea BuildGameArea(Camera cam)
     {
         Physics2D.IgnoreLayerCollision(VirusLayer, VirusLayer);
         Physics2D.IgnoreLayerCollision(BulletLayer, BulletLayer);
@@ -119,18 +120,16 @@ public static class Host
         ga.gameCamera = cam;
         ga.PlayerEnterPoint = Go("PlayerEnterPoint", t, 0, -14).transform;
         ga.PlayerOpenUIPoint = Go("PlayerOpenUIPoint", t, 0, 1).transform;
-        // The side walls end below the top wall, so a virus in a top corner touches one wall at a time.
-        ga.sideWallL = Wall(t, "WallL", "WallSide", new Vector2(1, 0), new Vector2(1, 29));
-        ga.sideWallR = Wall(t, "WallR", "WallSide", new Vector2(-1, 0), new Vector2(1, 29));
-        ga.sideWallL.SetPostionY(-5.5f);
-        ga.sideWallR.SetPostionY(-5.5f);
-        ga.WallU = Wall(t, "WallU", "WallU", new Vector2(0, -1), new Vector2(40, 2));
+        ga.sideWallL = Wall(t, "WallL", "WallSide", new Vector2(1, 0), new Vector2(1, 40));
+        ga.sideWallR = Wall(t, "WallR", "WallSide", new Vector2(-1, 0), new Vector2(1, 40));
+        ga.WallU = Wall(t, "WallU", "WallU", new Vector2(0, -1), new Vector2(40, 3));
         ga.WallD = Wall(t, "WallD", "WallD", new Vector2(0, 1), new Vector2(40, 1));
         ga.sideWallOffset = 0.5f;
         ga.wallDOffset = -0.5f;
         ga.InsRangeShrink = 1.2f;
         ga.InsRangeAddY = 1;
         ga.gameObject.AddComponent<Animator>();
+        return ga;
     }
 
     static Transform Wall(Transform parent, string name, string tag, Vector2 normal, Vector2 size)

@@ -147,7 +147,9 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         {
             if (w != null)
             {
-                MoveDir = Vector2.Reflect(MoveDir, w.normal);
+                // Only a virus moving into the wall turns; one born inside it and moving away goes on.
+                if (MoveDir.x * w.normal.x < 0)
+                    MoveDir = Vector2.Reflect(MoveDir, w.normal);
                 if (Mathf.Abs(MoveDir.y) < 0.5f)
                 {
                     if (moveDir.y > 0)
