@@ -242,14 +242,15 @@ public class JobTests1 : PlayScene
         Assert.True(Until(() => Creater.Instance.virusesLive.Count > 0, 2));
         Wait(0.5f);
         var virus = Creater.Instance.virusesLive[0];
-        var at = virus.transform.position;
+        // Measured in the game area, which shakes when a virus dies.
+        var at = virus.transform.localPosition;
         Wait(0.5f);
-        Assert.Equal(at, virus.transform.position);
+        Assert.Equal(at, virus.transform.localPosition);
         Assert.True(Click("CloseNewPlayerHelp"));
         Assert.Null(Shown("PlayHelpInfo"));
         Assert.True(Save.newPlayerHelpFin);
         Wait(0.5f);
-        Assert.NotEqual(at, virus.transform.position);
+        Assert.NotEqual(at, virus.transform.localPosition);
 
         Input.SetTouch(null);
         Wait(1);
