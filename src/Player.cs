@@ -574,6 +574,7 @@ public class Player : SingleMono<Player>, IFuncHP
         SingleMono<GameManager>.Instance.PlayAudioClipOneShot(deathBoomV, SingletonConfigInResource<GameConfig>.Instance.Voice_roleDeath);
         yield return new WaitForSecondsRealtime(.38f);
         GameAreaEx.CreateObjInGameArea(deathBoom, transform.position);
+        SingleMono<CameraControl>.Instance.Shock();
         // Moves the ship far off screen instead of disabling it, so its coroutines keep running.
         transform.position += Vector3.down * 1000;
         

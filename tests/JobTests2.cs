@@ -38,6 +38,8 @@ public class JobTests2 : SceneTest
     public void Job11_PassesGoBackToMenuThroughRatingPromptAndEveryFifthARandomGift()
     {
         Save.curLevel = 9;
+        // Five levels in a row: a fast gun keeps the ship alive through them.
+        Save.dLv_fireSpeed = 30;
         PlayLevel();
         Assert.True(Click("ToMenu"));
         Wait(1);
