@@ -37,13 +37,15 @@ public class JobTests2 : SceneTest
     [Fact]
     public void Job11_PassesGoBackToMenuThroughRatingPromptAndEveryFifthARandomGift()
     {
-        Save.curLevel = 9;
-        // Five levels in a row: a fast gun keeps the ship alive through them.
+        // The rating prompt comes after level 7. Five levels in a row: a fast, strong gun keeps the
+        // ship alive through them.
+        Save.curLevel = 7;
         Save.dLv_fireSpeed = 30;
+        Save.dLv_fireDamage = 60;
         PlayLevel();
         Assert.True(Click("ToMenu"));
         Wait(1);
-        Assert.Equal("10", Shown("LevelCur"));
+        Assert.Equal("8", Shown("LevelCur"));
         Assert.NotNull(Shown("MarkInfo"));
         Assert.True(Click("Mark"));
         Assert.True(Save.marked);
@@ -64,7 +66,7 @@ public class JobTests2 : SceneTest
         ulong times = ulong.Parse(Shown("GiftMultiple").Substring(1));
         Wait(2);
         Assert.Equal(money + GameManager.Instance.moneyCurCurLevel * times, Save.Money);
-        Assert.True(Until(() => Shown("GiftMultiple") == null && Shown("LevelCur") == "14", 6));
+        Assert.True(Until(() => Shown("GiftMultiple") == null && Shown("LevelCur") == "12", 6));
     }
 
     [Fact]
