@@ -26,18 +26,13 @@ public class Creater : SingleMono<Creater>
     {
         if (bornProcess_ins != null)
             StopCoroutine(bornProcess_ins);
-        // Leftovers of the previous level: viruses and their effects. Inactive templates stay.
+        // Leftovers of the previous level.
         foreach (var v in virusesLive)
         {
             if (v)
                 Destroy(v.gameObject);
         }
         virusesLive.Clear();
-        foreach (var ps in GetComponentsInChildren<ParticleSystem>())
-        {
-            if (ps.transform.parent == transform)
-                Destroy(ps.gameObject);
-        }
 
         var cfg = SingletonConfigInResource<GameConfig>.Instance;
         var sd = SingleMono<GameManager>.Instance.saveData;
