@@ -210,4 +210,21 @@ public class RuleTests : PlayScene
         Save.Energy = 100;
         Assert.Equal(40, Save.Energy);
     }
+
+    [Fact]
+    public void TheLastUpgradeLevelHasItsLevelAndWeaponParameterRows()
+    {
+        // The upgrades go up to developDataSet's last row; a level and a weapon parameter go as far.
+        int top = GameConfig.Instance.developDataSet.Length;
+        Save.curLevel = top;
+        Save.dLv_fireSpeed = top;
+        Save.Money = 1_000_000_000_000;
+        Assert.True(Click("TabWeapon"));
+        Assert.True(Click("WeaponFlyPan"));
+        Save.dlv_secondWeaponPara.Single(q => q.weaponName == Save.curSelectWeapon2).paraLvA = top - 1;
+        Assert.True(Click("DevSecondWeaponA"));
+        Assert.Equal($"{GameConfigWeapon2.Instance.devStars[1].paraNameA}(Lv{top})", Shown("WeaponParaALv"));
+        Play();
+        Assert.True(Until(() => Creater.Instance.virusesLive.Count > 0, 2));
+    }
 }
