@@ -460,7 +460,9 @@ public static class Host
             it.secondWeaponPrefab = prefabs[i];
             m.gameMenuSecondWeaponItems[i] = it;
         }
-        m.step1_3_2 = m.gameMenuSecondWeaponItems[0].GetComponent<Toggle>();
+        // The weapon tutorial shows a new weapon: the first to unlock after the starting one (the
+        // config lists them by unlock level).
+        m.step1_3_2 = m.gameMenuSecondWeaponItems[1].GetComponent<Toggle>();
         var ca = Go("SecondWeaponParaA", weapon).transform;
         var cb = Go("SecondWeaponParaB", weapon).transform;
         m.secondWeaponContents = new[] { ca.gameObject, cb.gameObject };

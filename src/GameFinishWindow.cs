@@ -56,14 +56,16 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
     }
 
     /// <summary>
-    /// The upgrade tutorial, then the weapon tutorial once a secondary weapon can be had; each
-    /// guards itself against running twice.
+    /// The upgrade tutorial, then, once it is done, the weapon tutorial when the new weapon it shows
+    /// (step1_3_2's) is unlocked; each guards itself against running twice.
     /// </summary>
     static IEnumerator NewPlayerHelps(GameMenuWindow menu)
     {
         yield return menu.NewPlayerHelpProcess();
-        var unlock = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.Min(q => q.unlockLevel);
-        if (SingleMono<GameManager>.Instance.saveData.curLevel >= unlock)
+        var weaponName = menu.step1_3_2.GetComponent<GameMenuSecondWeaponItem>().weaponName;
+        var unlock = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.First(q => q.weaponName == weaponName).unlockLevel;
+        var sd = SingleMono<GameManager>.Instance.saveData;
+        if (sd.newPlayerHelpFin2 && sd.curLevel >= unlock)
             yield return menu.NewPlayerHelpProcess3();
     }
 }

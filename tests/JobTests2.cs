@@ -22,10 +22,11 @@ public class JobTests2 : SceneTest
         return done();
     }
 
-    /// <summary>A strong ship plays one level with the finger held down, up to the finish screen.</summary>
-    static void PlayLevel()
+    /// <summary>A strong ship (or the save's own) plays one level with the finger held down, up to the finish screen.</summary>
+    static void PlayLevel(bool strong = true)
     {
-        Save.dLv_fireDamage = Math.Max(Save.dLv_fireDamage, 30);
+        if (strong)
+            Save.dLv_fireDamage = Math.Max(Save.dLv_fireDamage, 30);
         Save.newPlayerHelpFin = true;
         Input.SetTouch(new Vector2(360, 260));
         Assert.True(Click("ClickPlay"));
@@ -171,11 +172,10 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job17_AfterTheFirstGameTheUpgradeThenTheWeaponTutorialPressTheirButtons()
+    public void Job17_TheUpgradeTutorialAfterTheFirstPassThenTheNewWeaponsOnceUnlockedPaidFromTheLevelsCoins()
     {
-        Save.Money = 100000;
-        Save.dLv_fireSpeed = 5;
-        PlayLevel();
+        // A new player's ship and coins.
+        PlayLevel(strong: false);
         Assert.True(Click("ToMenu"));
         Wait(1);
         Assert.Equal("点击这里升级火力", Shown("HelpInfo"));
@@ -185,9 +185,13 @@ public class JobTests2 : SceneTest
             Wait(0.2f);
         }
         Assert.Null(Shown("HelpInfo"));
-        Assert.Equal(6, Save.dLv_fireSpeed);
-        Assert.Equal(31, Save.dLv_fireDamage);
+        Assert.Equal((2, 2), (Save.dLv_fireSpeed, Save.dLv_fireDamage));
+        Assert.Null(Shown("HelpInfo3"));
 
+        // Level 2's pass reaches the unlock level of the tutorial's weapon, the second one.
+        PlayLevel(strong: false);
+        Assert.True(Click("ToMenu"));
+        Wait(1);
         Assert.Equal("点击这里更换武器", Shown("HelpInfo3"));
         for (int i = 0; i < 4; i++)
         {
@@ -195,9 +199,9 @@ public class JobTests2 : SceneTest
             Wait(0.2f);
         }
         Assert.Null(Shown("HelpInfo3"));
+        Assert.Equal(GameConfigWeapon2.Instance.devStars[1].weaponName, Save.curSelectWeapon2);
         var weapon = Save.dlv_secondWeaponPara.Single(q => q.weaponName == Save.curSelectWeapon2);
         Assert.Equal((2, 2), (weapon.paraLvA, weapon.paraLvB));
-        Assert.Equal(31, Save.dLv_fireDamage);
     }
 
     [Fact]
