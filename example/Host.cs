@@ -201,11 +201,14 @@ public static class Host
         var v = g.AddComponent<VirusCommon>();
         v.SizeLevelNode = Go("SizeLevelNode", g.transform).transform;
         v.srBody = Comp<SpriteRenderer>(v.SizeLevelNode, "Body");
+        // The hit box scales with the size level and virusBig; the body takes its collisions.
+        v.SizeLevelNode.gameObject.layer = VirusLayer;
+        v.SizeLevelNode.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(1, 1);
+        g.AddComponent<Rigidbody2D>();
         var canvas = Comp<Canvas>(g.transform, "HPCanvas");
         v.textHP = Txt(canvas.transform, "VirusHP");
         g.AddComponent<SortingGroup>();
         Ani(g, "BeHit", 0, 0.2f, false);
-        g.AddComponent<BoxCollider2D>().size = new Vector2(1.4f, 1.4f);
         v.hitEffect = Effect("VirusHit", 0.5f);
         v.hitEffect2 = Effect("VirusHit2", 0.5f);
         v.deathEffect = Effect("VirusDeath", 1);
@@ -362,9 +365,13 @@ public static class Host
         Btn(mark.transform, "Later", mark.Later);
 
         var gift = Window<GameRandomGiftWindow>(ui, "GameRandomGiftWindow");
-        gift.ani2 = Ani(Go("GiftRoot", gift.transform), "Process", 0, 2, false, "SendGiftOnAniEnd", 1.9f);
-        gift.ani2.gameObject.AddComponent<GiftRoot>();
-        gift.select = Txt(gift.ani2.transform, "GiftMultiple").gameObject.AddComponent<GiftInfo>();
+        var giftRoot = Go("GiftRoot", gift.transform);
+        gift.select = Txt(giftRoot.transform, "GiftMultiple").gameObject.AddComponent<GiftInfo>();
+        // The roll's clip hides the multiplier and shows it again, so it rolls (OnEnable) on every play.
+        gift.ani2 = giftRoot.AddComponent<Animator>();
+        gift.ani2.AddState("Process", 0, 2, false, new ActiveKey { time = 0, path = "GiftMultiple", active = false },
+            new ActiveKey { time = 0.1f, path = "GiftMultiple", active = true }, new AnimationEvent { time = 1.9f, functionName = "SendGiftOnAniEnd" });
+        giftRoot.AddComponent<GiftRoot>();
         gift.effectBeginPos = gift.ani2.transform;
 
         var relive = Window<GameReliveWindow>(ui, "GameReliveWindow");
@@ -517,6 +524,8 @@ public static class Host
         toggle = Tgl(m.bottomToggleGroup.transform, name, m.bottomToggleGroup);
         lvUp = Img(toggle.transform, name + "LvUp").gameObject;
         var panel = Go(name.Replace("Tab", "Panel"), m.transform);
+        // The UI's ClickVoice gathers only the controls active at its Start; a panel's own gathers its.
+        panel.AddComponent<ClickVoice>().clip = m.transform.parent.GetComponent<ClickVoice>().clip;
         panel.SetActive(false);
         toggle.onValueChanged.AddListener(panel.SetActive);
         return panel.transform;

@@ -25,5 +25,7 @@ public static class Program
                 break;
             }
         }
+        // Unity writes PlayerPrefs when the application quits.
+        PlayerPrefs.Save();
     }
 }

@@ -17,10 +17,13 @@ public class AIPlayer : MonoBehaviour
 
     const float moveDuring = 0.5f;
 
-    bool inGameState;
+    /// <summary>
+    /// Null until the first order; one given before Start holds.
+    /// </summary>
+    bool? inGameState;
     public bool InGameStateOn
     {
-        get => inGameState;
+        get => inGameState == true;
         set
         {
             if (inGameState == value)
@@ -34,7 +37,8 @@ public class AIPlayer : MonoBehaviour
 
     void Start()
     {
-        InGameStateOn = true;
+        if (inGameState == null)
+            InGameStateOn = true;
     }
 
     void Update()

@@ -287,6 +287,17 @@ public class JobTests1 : PlayScene
         }
     }
 
+    [Fact]
+    public void AWingmanWhoseBuffEndsBeforeItsStartLeavesAndDoesNotFireInTheNextLevel()
+    {
+        // Picked up with the playing window closed, the buff ends at once.
+        GamePlayingWindow.Instance.Buff_wingman();
+        Save.dLv_fireDamage = 100;
+        Play();
+        Wait(1.2f);
+        Assert.Equal("False", Effect(ToolItem.ToolType.wingman));
+    }
+
     static string Effect(ToolItem.ToolType type)
     {
         var w = GamePlayingWindow.Instance;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
@@ -68,6 +69,23 @@ public class JobTests2 : SceneTest
         Wait(2);
         Assert.Equal(money + GameManager.Instance.moneyCurCurLevel * times, Save.Money);
         Assert.True(Until(() => Shown("GiftMultiple") == null && Shown("LevelCur") == "12", 6));
+    }
+
+    [Fact]
+    public void TheRatingPromptsDayReachesTheSaveFileWhenTheProgramEnds()
+    {
+        Save.curLevel = 8;
+        Save.dLv_fireSpeed = 30;
+        Save.dLv_fireDamage = 60;
+        Save.newPlayerHelpFin = true;
+        Save.Save();
+        Engine.Reset();
+        Console.SetIn(new StringReader("touch 360 260\nclick ClickPlay\nwait 90\nclick ToMenu\nwait 1\nscreen\nkey Escape\n"));
+        Program.Main(new string[0]);
+        Assert.Contains("MarkInfo: ", Log);
+        // The file read anew.
+        PlayerPrefs.filePath = PlayerPrefs.filePath;
+        Assert.Equal(DateTime.Now.DayOfYear, PlayerPrefs.GetInt("markDay"));
     }
 
     [Fact]
@@ -251,6 +269,11 @@ public class JobTests2 : SceneTest
         Assert.Null(oneShot.GetValue(source));
         Assert.True(Click("ShowSetting"));
         Assert.Equal("click", ((AudioClip)oneShot.GetValue(source)).name);
+        Assert.True(Click("TabFire"));
+        Wait(0.1f);
+        oneShot.SetValue(source, null);
+        Assert.True(Click("DevFireSpeed"));
+        Assert.Equal("click", ((AudioClip)oneShot.GetValue(source))?.name);
     }
 
     [Fact]

@@ -227,4 +227,48 @@ public class RuleTests : PlayScene
         Play();
         Assert.True(Until(() => Creater.Instance.virusesLive.Count > 0, 2));
     }
+
+    [Fact]
+    public void EachShowingOfTheRandomGiftRollsItsMultiplierAnew()
+    {
+        var rolls = new HashSet<string>();
+        for (int i = 0; i < 10; i++)
+        {
+            GameRandomGiftWindow.Instance.StartCoroutine(GameRandomGiftWindow.Instance.Process());
+            Wait(1);
+            rolls.Add(Shown("GiftMultiple"));
+            Wait(4.5f);
+        }
+        Assert.True(rolls.Count > 1);
+    }
+
+    class Probe : MonoBehaviour
+    {
+        public bool hitVirus;
+
+        void OnCollisionEnter2D(Collision2D collision)
+        {
+            hitVirus |= collision.gameObject.GetComponent<VirusCommon>() != null;
+        }
+    }
+
+    [Fact]
+    public void AVirusHitBoxGrowsWithTheVirusBigDebuff()
+    {
+        Save.newPlayerHelpFin = true;
+        Assert.True(Click("ClickPlay"));
+        Assert.True(Until(() => Creater.Instance.virusesLive.Count > 0, 3));
+        GamePlayingWindow.Instance.virusSpeedEnv.Add(this, 0);
+        var virus = Creater.Instance.virusesLive[0];
+        virus.SizeLevel = 1;
+        var probe = new GameObject("Probe").AddComponent<Probe>();
+        probe.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.1f, 0.1f);
+        // Just beyond the box of size level 1, within it once the debuff makes it half as large again.
+        probe.transform.position = virus.transform.position + Vector3.right * 0.6f;
+        Wait(0.1f);
+        Assert.False(probe.hitVirus);
+        GamePlayingWindow.Instance.Buff_virusBig();
+        Wait(0.1f);
+        Assert.True(probe.hitVirus);
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Animator reduced to timed states that send animation events. Not the real engine.
+// Stand-in for the Unity engine (UnityEngine): Animator reduced to timed states that send animation events and set children active. Not the real engine.
 using System.Collections.Generic;
 
 namespace UnityEngine;
@@ -8,6 +8,13 @@ public class AnimationEvent
 {
     public float time;
     public string functionName;
+}
+
+/// <summary>A key of a clip's IsActive curve: at time the child at path (below the animator) is set active or not.</summary>
+public class ActiveKey : AnimationEvent
+{
+    public string path;
+    public bool active;
 }
 
 /// <summary>Plays the states the host declared, one per layer; nothing plays before Play or SetTrigger.</summary>
@@ -104,7 +111,9 @@ public class Animator : Behaviour
                 {
                     if (!stop && e.time >= from && (e.time < layer.time || (atEnd && e.time <= layer.time)))
                     {
-                        if (!Engine.SendToObject(gameObject, e.functionName, null))
+                        if (e is ActiveKey key)
+                            transform.Find(key.path).gameObject.SetActive(key.active);
+                        else if (!Engine.SendToObject(gameObject, e.functionName, null))
                             Debug.LogError("AnimationEvent '" + e.functionName + "' on state '" + state.name + "' has no receiver!");
                         stop = layer.plays != plays || !isActiveAndEnabled;
                     }

@@ -8,6 +8,25 @@ namespace UnityEngine;
 public class BoxCollider2D : Behaviour
 {
     public Vector2 size = Vector2.one;
+
+    /// <summary>The object of the Rigidbody2D on this object or above it, else this object.</summary>
+    internal GameObject body
+    {
+        get
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Rigidbody2D>() != null)
+                    return t.gameObject;
+            }
+            return gameObject;
+        }
+    }
+}
+
+/// <summary>A body: the colliders on it and below it are its parts; their collisions are its collisions too.</summary>
+public class Rigidbody2D : Behaviour
+{
 }
 
 public class Collision2D
@@ -40,8 +59,9 @@ public static class Physics2D
     }
 }
 
-/// <summary>Overlapping pairs of active enabled colliders on different objects whose layers collide: both objects get
-/// OnCollisionEnter2D, then OnCollisionStay2D each frame, and OnCollisionExit2D when they part.</summary>
+/// <summary>Overlapping pairs of active enabled colliders of different bodies whose objects' layers collide: both
+/// colliders' objects and bodies get OnCollisionEnter2D, then OnCollisionStay2D each frame, and OnCollisionExit2D when
+/// they part; the Collision2D names the other body.</summary>
 static class Physics2DWorld
 {
     internal static Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)> contacts = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
@@ -54,12 +74,13 @@ static class Physics2DWorld
             if (b is BoxCollider2D box && box.isActiveAndEnabled)
                 live.Add(box);
         }
+        var bodies = live.ConvertAll(box => box.body);
         var now = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
         for (int i = 0; i < live.Count; i++)
         {
             for (int j = i + 1; j < live.Count; j++)
             {
-                if (!ReferenceEquals(live[i].gameObject, live[j].gameObject) && Physics2D.Collide(live[i].gameObject, live[j].gameObject) && Overlap(live[i], live[j]))
+                if (!ReferenceEquals(bodies[i], bodies[j]) && Physics2D.Collide(live[i].gameObject, live[j].gameObject) && Overlap(live[i], live[j]))
                     now[(live[i].id, live[j].id)] = (live[i], live[j]);
             }
         }
@@ -76,8 +97,15 @@ static class Physics2DWorld
 
     static void Deliver((BoxCollider2D a, BoxCollider2D b) pair, string message)
     {
-        Engine.SendToObject(pair.a.gameObject, message, new Collision2D(pair.b.gameObject));
-        Engine.SendToObject(pair.b.gameObject, message, new Collision2D(pair.a.gameObject));
+        Deliver(pair.a, pair.b.body, message);
+        Deliver(pair.b, pair.a.body, message);
+    }
+
+    static void Deliver(BoxCollider2D collider, GameObject other, string message)
+    {
+        Engine.SendToObject(collider.gameObject, message, new Collision2D(other));
+        if (!ReferenceEquals(collider.body, collider.gameObject))
+            Engine.SendToObject(collider.body, message, new Collision2D(other));
     }
 
     static bool Overlap(BoxCollider2D a, BoxCollider2D b)
