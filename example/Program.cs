@@ -1,6 +1,6 @@
 // The console start of the game: builds the scene, then reads one command a line from standard input
 // (click NAME, touch X Y, release, key NAME, wait SECONDS, screen). Arguments: --udp adds the UDP
-// broadcast listener (it blocks the loop while it waits), --prefs FILE keeps the save in FILE.
+// broadcast listener, --prefs FILE keeps the save in FILE.
 using System;
 using System.Text;
 using UnityEngine;

@@ -457,9 +457,10 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         // + 30 = 119 gives 1 tick; 90 s gives 120, so 2 ticks.
         var passTime = DateTime.Now - gm.lastClaimTimeMoney + new TimeSpan(0, 0, (int)(cfg.timeMoney_everySecondGotOne * .5f));
 
-        // Whole intervals are truncated to ulong before multiplying by the per-tick value from the
-        // offline-income level. A tick count of 3 with coinValue2 = 50 gives 150.
-        gm.TimeMoneyCur = (ulong)(passTime.TotalSeconds / cfg.timeMoney_everySecondGotOne)
+        // Whole intervals, up to the configured maximum hours, are truncated to ulong before
+        // multiplying by the per-tick value from the offline-income level. A tick count of 3 with
+        // coinValue2 = 50 gives 150.
+        gm.TimeMoneyCur = (ulong)(Math.Min(passTime.TotalSeconds, cfg.timeMoney_maxHour * 3600d) / cfg.timeMoney_everySecondGotOne)
             * cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2;
         timeMoneyValueText.text = NumberT.NumberToSort(gm.TimeMoneyCur);
 

@@ -550,8 +550,8 @@ public class Player : SingleMono<Player>, IFuncHP
 
 
     /// <summary>
-    /// Freezes viruses via a speed entry of 0 and blinks the head six times in real time; the lock
-    /// must be removed by either follow-up method.
+    /// Freezes viruses via a speed entry of 0 and blinks the head six times in real time, ending
+    /// shown; the lock must be removed by either follow-up method.
     /// </summary>
     public IEnumerator DeathReasonShow()
     {
@@ -562,7 +562,7 @@ public class Player : SingleMono<Player>, IFuncHP
         
         for (int i = 0; i <= 5; i++)
         {
-            spriteRender.enabled = i % 2 == 0;
+            spriteRender.enabled = i % 2 == 1;
             yield return new WaitForSecondsRealtime(lightDelta);
         }
     }

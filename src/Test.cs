@@ -10,22 +10,28 @@ using UnityEngine.UI;
 public class Test : MonoBehaviour
 {
     const int listenPort = 11000;
+    UdpClient listener;
 
     IEnumerator Start()
     {
-        // Receive blocks the main thread until a datagram arrives on port 11000, so the game
-        // freezes between broadcasts.
-        UdpClient listener = new UdpClient(listenPort);
+        // Frames go on while no datagram waits on port 11000; Receive runs only once one has arrived.
+        listener = new UdpClient(listenPort);
         IPEndPoint groupEP = new IPEndPoint(IPAddress.Any, listenPort);
  
         while (true)
         {
             print("Waiting for broadcast");
+            while (listener.Available == 0) yield return null;
             byte[] bytes = listener.Receive(ref groupEP);
  
             print($"Received broadcast from {groupEP} :");
             print($" {Encoding.ASCII.GetString(bytes, 0, bytes.Length)}");
             yield return null;
         }
+    }
+
+    void OnDestroy()
+    {
+        listener?.Close();
     }
 }

@@ -186,7 +186,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
                 }
             }
         }
-        else if (tag == "WallSide")
+        else if (tag == "WallSide" && w != null)
         {
             if (MoveDir.x * w.normal.x < 0)
                 MoveDir = Vector2.Reflect(moveDir, w.normal);

@@ -198,6 +198,15 @@ public class JobTests1 : PlayScene
         Assert.True(Click("Claim3X"));
         Assert.Equal(100UL + 3 * 50, Save.Money);
         Assert.Null(Shown("ClaimInfo"));
+
+        // Income stops at the configured 24 hours: 8640 ticks of 10 s.
+        Save.lastClaimTimeMoney = DateTime.Now.AddHours(-30).ToString();
+        Save.Save();
+        Start();
+        Assert.Equal("00:00", Shown("TimeMoneyLeft"));
+        Assert.True(Click("TimeMoneyClaim"));
+        Assert.True(Click("Claim"));
+        Assert.Equal(250UL + 8640, Save.Money);
     }
 
     [Fact]
@@ -349,6 +358,7 @@ public class JobTests1 : PlayScene
         Assert.Null(Shown("ReliveTitle"));
         Assert.Equal(Player.ActiveState.Game, Player.Instance.activeState);
         Assert.True(Player.Instance.shield.gameObject.activeSelf);
+        Assert.True(Player.Instance.transform.Find("Head").GetComponentInChildren<SpriteRenderer>().enabled);
 
         Start();
         Play();

@@ -281,18 +281,20 @@ public class JobTests2 : SceneTest
     {
         Engine.Reset();
         Host.Build(true);
-        // The listener's first frame blocks until a datagram arrives.
-        var frame = Task.Run(Host.Step);
+        // Frames go on while no datagram has come.
+        var frames = Task.Run(() => Host.RunFor(0.1f));
+        Assert.True(await Task.WhenAny(frames, Task.Delay(2000)) == frames, Log);
+        Assert.Contains("Waiting for broadcast", Log);
         using (var udp = new UdpClient())
         {
             var data = Encoding.ASCII.GetBytes("hello ship");
-            for (int i = 0; i < 50 && await Task.WhenAny(frame, Task.Delay(100)) != frame; i++)
-            {
-                udp.Send(data, data.Length, "127.0.0.1", 11000);
-            }
+            udp.Send(data, data.Length, "127.0.0.1", 11000);
         }
-        Assert.True(await Task.WhenAny(frame, Task.Delay(1000)) == frame, Log);
-        Assert.Contains("Waiting for broadcast", Log);
+        for (int i = 0; i < 50 && !Log.Contains(" hello ship"); i++)
+        {
+            await Task.Delay(20);
+            Host.Step();
+        }
         Assert.Contains("Received broadcast from 127.0.0.1:", Log);
         Assert.Contains(" hello ship", Log);
     }

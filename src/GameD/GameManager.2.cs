@@ -248,11 +248,11 @@ namespace GameD
             SaveData.lastLoginTime = now.ToString();
 
 
-            int nd = now.DayOfYear;
-            int ld = lastLoginTime.HasValue ? lastLoginTime.Value.DayOfYear : -10;
-            // Compares days of the year. Day 41 followed by day 42 extends the streak. The same
-            // day keeps it, and any other value, including -10 from a missing record, resets it to
-            // 1.
+            int nd = (now.Date - DateTime.MinValue).Days;
+            int ld = lastLoginTime.HasValue ? (lastLoginTime.Value.Date - DateTime.MinValue).Days : -10;
+            // Compares day numbers, so a year change counts like any other. Day 41 followed by day
+            // 42 extends the streak. The same day keeps it, and any other value, including -10 from
+            // a missing record, resets it to 1.
             if (nd == ld + 1)
             {
                 SaveData.ContiueLoginDay += 1;
