@@ -453,7 +453,7 @@ public static class Host
         m.coinValueButton = Upgrade(coin, "CoinValue", "DevSetCoinValue", out m.coinValueLv, out m.coinValueValue, out m.coinValueInfoDev);
         m.coinValueButton2 = Upgrade(coin, "CoinValue2", "DevSetCoinValue2", out m.coinValueLv2, out m.coinValueValue2, out m.coinValueInfoDev2);
         m.updateMoneyEffect = Ps(coin, "UpdateMoneyEffect");
-        m.updateMoneyEffect.gameObject.AddComponent<TTTT>();
+        m.updateMoneyEffect.gameObject.AddComponent<ParticleTest>();
 
         m.gameMenuSecondWeaponItemsToggleGroup = Comp<ToggleGroup>(weapon, "WeaponItems");
         var prefabs = WeaponPrefabs();

@@ -78,9 +78,9 @@ public class GameArea : SingleMono<GameArea>
             return false;
         var bl = gameCamera.ScreenToWorldPoint(Vector3.zero);
         // The top-right corner of the screen; x and y ranges are stored as (min, max).
-        var br = gameCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height));
-        xRangeWorld = new Vector2(bl.x, br.x);
-        yRangeWorld = new Vector2(bl.y, br.y);
+        var tr = gameCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height));
+        xRangeWorld = new Vector2(bl.x, tr.x);
+        yRangeWorld = new Vector2(bl.y, tr.y);
         // Spawn line sits InsRangeShrink inside each side and InsRangeAddY above the top, e.g.
         // screen x -3..3 with defaults gives -2.8..2.8 at top + 1.
         insVirusRangeA = new Vector2(xRangeWorld.x + InsRangeShrink, yRangeWorld.y + InsRangeAddY);

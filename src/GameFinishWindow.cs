@@ -20,7 +20,7 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
         toMenuProcess_ins = null;
         var gm = SingleMono<GameManager>.Instance;
         titleText.text = gm.gameFin == true ? "闯关成功" : "闯关失败";
-        moneyText.text = NumberT.NumberToSort(gm.moneyCurCurLevel);
+        moneyText.text = NumberT.NumberToShort(gm.moneyCurCurLevel);
         gm.saveData.MoneyAddWithEffect(gm.moneyCurCurLevel, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara
         {
             beginPos = moneyText.transform.position,

@@ -53,8 +53,8 @@ public class GameManager : GameManagerBase<GameManager>
         {
             // Offline recovery: minutes away times minuteRecover, e.g. 60 minutes at 0.2 gives 12
             // energy.
-            var onlieTime = DateTime.Now - lastOnlineTime.Value;
-            var recoverEnergy = (float)onlieTime.TotalMinutes * SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
+            var offlineTime = DateTime.Now - lastOnlineTime.Value;
+            var recoverEnergy = (float)offlineTime.TotalMinutes * SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
             // A negative span means the clock went backwards; it is then replaced by a large
             // grant.
             if (recoverEnergy < 0)
@@ -111,21 +111,21 @@ IEnumerator TickCountDown()
         {
             // Clips listed in Voice_cdSet are rate-limited by their cdTime; other clips always
             // play.
-            var age = SingletonConfigInResource<GameConfig>.Instance.Voice_cdSet.FirstOrDefault(q => q.clip == clip);
-            if (age != null)
+            var voiceCd = SingletonConfigInResource<GameConfig>.Instance.Voice_cdSet.FirstOrDefault(q => q.clip == clip);
+            if (voiceCd != null)
             {
 
                 // First play sets the last time to 0, so it plays unless Time.time is still below
                 // the cooldown.
-                if (!audioPlayCdDic.ContainsKey(age.clip))
+                if (!audioPlayCdDic.ContainsKey(voiceCd.clip))
                 {
-                    audioPlayCdDic[age.clip] = 0;
+                    audioPlayCdDic[voiceCd.clip] = 0;
                 }
-                if (Time.time - audioPlayCdDic[age.clip] < age.cdTime)
+                if (Time.time - audioPlayCdDic[voiceCd.clip] < voiceCd.cdTime)
                 {
                     return;
                 }
-                audioPlayCdDic[age.clip] = Time.time;
+                audioPlayCdDic[voiceCd.clip] = Time.time;
             }
 
             audioSource.PlayOneShot(clip, volume);

@@ -167,12 +167,12 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireSpeed - 1];
-        fireSpeedInfoDev.text = NumberT.NumberToSort(v.fireSpeedNextCost);
+        fireSpeedInfoDev.text = NumberT.NumberToShort(v.fireSpeedNextCost);
         fireSpeedLv.text = $"射速(Lv{sd.dLv_fireSpeed})";
         fireSpeedValue.text = v.fireSpeed.ToString();
         var e = sd.Money >= v.fireSpeedNextCost;
         SetButtonState(fireSpeedButton, e);
-        SSSS(e, lableLvUpState_1, fireSpeedButton, LvUpEnable_1);
+        FreshLvUpEnable(e, lableLvUpState_1, fireSpeedButton, LvUpEnable_1);
     }
 
     public void SetFireDamage(float v)
@@ -208,14 +208,14 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireDamage - 1];
-        fireDamageInfoDev.text = NumberT.NumberToSort(v.fireDamageNextCost);
+        fireDamageInfoDev.text = NumberT.NumberToShort(v.fireDamageNextCost);
         fireDamageLv.text = $"伤害(Lv{sd.dLv_fireDamage})";
-        fireDamageValue.text = NumberT.NumberToSort(v.fireDamage);
+        fireDamageValue.text = NumberT.NumberToShort(v.fireDamage);
         var e = sd.Money >= v.fireDamageNextCost;
         SetButtonState(fireDamageButton, e);
         // Fire speed and fire damage share list 1 and marker 1, so the tab marker tracks both
         // buttons.
-        SSSS(e, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
+        FreshLvUpEnable(e, lableLvUpState_1, fireDamageButton, LvUpEnable_1);
     }
 
 
@@ -252,14 +252,14 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1];
-        coinValueInfoDev.text = NumberT.NumberToSort(v.coinValueNextCost);
+        coinValueInfoDev.text = NumberT.NumberToShort(v.coinValueNextCost);
         if (coinValueLv)
             coinValueLv.text = $"金币价值(Lv{sd.dLv_coinValue})";
         if (coinValueValue)
-            coinValueValue.text = NumberT.NumberToSort(v.coinValue);
+            coinValueValue.text = NumberT.NumberToShort(v.coinValue);
         var e = sd.Money >= v.coinValueNextCost;
         SetButtonState(coinValueButton, e);
-        SSSS(e, lableLvUpState_3, coinValueButton, LvUpEnable_3);
+        FreshLvUpEnable(e, lableLvUpState_3, coinValueButton, LvUpEnable_3);
     }
 
     public void SetCoinValue2(float v)
@@ -295,15 +295,15 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var sd = GameManager.Instance.saveData;
         var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue2 - 1];
-        coinValueInfoDev2.text = NumberT.NumberToSort(v.coinValueNextCost2);
+        coinValueInfoDev2.text = NumberT.NumberToShort(v.coinValueNextCost2);
         if (coinValueLv2)
             coinValueLv2.text = $"离线收益(Lv{sd.dLv_coinValue2})";
         if (coinValueValue2)
-            coinValueValue2.text = NumberT.NumberToSort(v.coinValue2);
+            coinValueValue2.text = NumberT.NumberToShort(v.coinValue2);
         var e = sd.Money >= v.coinValueNextCost2;
         SetButtonState(coinValueButton2, e);
         // Both coin upgrades share list 3 and marker 3.
-        SSSS(e, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
+        FreshLvUpEnable(e, lableLvUpState_3, coinValueButton2, LvUpEnable_3);
     }
 
     /// <summary>
@@ -311,7 +311,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     /// marker stays on while any of them can, so one button becoming unaffordable does not hide the
     /// marker for the others.
     /// </summary>
-    void SSSS(bool e, List<object> list, object addItem, GameObject enableObj)
+    void FreshLvUpEnable(bool e, List<object> list, object addItem, GameObject enableObj)
     {
         if (e)
         {
@@ -462,7 +462,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         // coinValue2 = 50 gives 150.
         gm.TimeMoneyCur = (ulong)(Math.Min(passTime.TotalSeconds, cfg.timeMoney_maxHour * 3600d) / cfg.timeMoney_everySecondGotOne)
             * cfg.developDataSet[sd.dLv_coinValue2 - 1].coinValue2;
-        timeMoneyValueText.text = NumberT.NumberToSort(gm.TimeMoneyCur);
+        timeMoneyValueText.text = NumberT.NumberToShort(gm.TimeMoneyCur);
 
         var max2 = new TimeSpan(cfg.timeMoney_maxHour, 0, 0);
         // The countdown clamps at zero once the elapsed time passes the configured maximum hours,
@@ -684,20 +684,20 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var csA = w2f.devStar[cs.paraLvA - 1];
         var csB = w2f.devStar[cs.paraLvB - 1];
 
-        secondWeaponParaAInfoDev.text = NumberT.NumberToSort(csA.paraANextCost);
-        secondWeaponParaBInfoDev.text = NumberT.NumberToSort(csB.paraBNextCost);
+        secondWeaponParaAInfoDev.text = NumberT.NumberToShort(csA.paraANextCost);
+        secondWeaponParaBInfoDev.text = NumberT.NumberToShort(csB.paraBNextCost);
         secondWeaponParaALv.text = $"{w2f.paraNameA}(Lv{cs.paraLvA})";
         secondWeaponParaBLv.text = $"{w2f.paraNameB}(Lv{cs.paraLvB})";
-        secondWeaponParaAValue.text = NumberT.NumberToSort(csA.paraA[0]);
-        secondWeaponParaBValue.text = NumberT.NumberToSort(csB.paraB[0]);
+        secondWeaponParaAValue.text = NumberT.NumberToShort(csA.paraA[0]);
+        secondWeaponParaBValue.text = NumberT.NumberToShort(csB.paraB[0]);
 
         var e = sd.Money >= csA.paraANextCost;
         SetButtonState(secondWeaponParaAButton, e);
         var e2 = sd.Money >= csB.paraBNextCost;
         SetButtonState(secondWeaponParaBButton, e2);
 
-        SSSS(e, lableLvUpState_2, secondWeaponParaAButton, LvUpEnable_2);
-        SSSS(e2, lableLvUpState_2, secondWeaponParaBButton, LvUpEnable_2);
+        FreshLvUpEnable(e, lableLvUpState_2, secondWeaponParaAButton, LvUpEnable_2);
+        FreshLvUpEnable(e2, lableLvUpState_2, secondWeaponParaBButton, LvUpEnable_2);
 
         Player.Instance.SetSecondWeaponDamage(w2f.devStar[cs.paraLvA - 1].paraA, w2f.devStar[cs.paraLvB - 1].paraB);
 

@@ -77,7 +77,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         // gives 1000.
         ulong money = (ulong)count * devVal;
         sd.Money += money;
-        SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToSort(money, "0.0"));
+        SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToShort(money, "0.0"));
         SingleMono<GameManager>.Instance.GamePass();
     }
     #region GameInfo

@@ -8,19 +8,19 @@ public static class NumberT
     /// <summary>
     /// 1500 gives "1.5K"; amounts under 1000 are shown whole.
     /// </summary>
-    public static string NumberToSort(ulong value, string format = "0.#")
+    public static string NumberToShort(ulong value, string format = "0.#")
     {
         if (value < 1000)
             return value.ToString(CultureInfo.InvariantCulture);
-        return Sort(value, format);
+        return Shorten(value, format);
     }
 
-    public static string NumberToSort(float value, string format = "0.#")
+    public static string NumberToShort(float value, string format = "0.#")
     {
-        return Sort(value, format);
+        return Shorten(value, format);
     }
 
-    static string Sort(double v, string format)
+    static string Shorten(double v, string format)
     {
         int i = 0;
         while (Math.Abs(v) >= 1000 && i < units.Length - 1)

@@ -97,7 +97,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
             hp = value;
             try
             {
-                textHP.text = NumberT.NumberToSort(hp);
+                textHP.text = NumberT.NumberToShort(hp);
             }
             catch
             {

@@ -237,7 +237,7 @@ public class JobTests1 : PlayScene
         Assert.Equal(2, Save.curLevel);
         Assert.True(Save.Money > 0);
         Assert.Equal(GameManager.Instance.moneyCurCurLevel, Save.Money);
-        Assert.Equal(NumberT.NumberToSort(Save.Money), Shown("FinishMoney"));
+        Assert.Equal(NumberT.NumberToShort(Save.Money), Shown("FinishMoney"));
         Assert.Contains("LevelFinish id=level1", Log);
     }
 

@@ -181,16 +181,16 @@ public class RuleTests : PlayScene
     }
 
     [Fact]
-    public void NumberToSortShortensThousands()
+    public void NumberToShortShortensThousands()
     {
-        Assert.Equal("999", NumberT.NumberToSort(999UL));
-        Assert.Equal("1K", NumberT.NumberToSort(1000UL));
-        Assert.Equal("1.5K", NumberT.NumberToSort(1500UL));
-        Assert.Equal("2.5K", NumberT.NumberToSort(2500UL, "0.0"));
-        Assert.Equal("12.3M", NumberT.NumberToSort(12_345_678UL));
-        Assert.Equal("4B", NumberT.NumberToSort(4_000_000_000UL));
-        Assert.Equal("0.5", NumberT.NumberToSort(0.5f));
-        Assert.Equal("1.2K", NumberT.NumberToSort(1234f));
+        Assert.Equal("999", NumberT.NumberToShort(999UL));
+        Assert.Equal("1K", NumberT.NumberToShort(1000UL));
+        Assert.Equal("1.5K", NumberT.NumberToShort(1500UL));
+        Assert.Equal("2.5K", NumberT.NumberToShort(2500UL, "0.0"));
+        Assert.Equal("12.3M", NumberT.NumberToShort(12_345_678UL));
+        Assert.Equal("4B", NumberT.NumberToShort(4_000_000_000UL));
+        Assert.Equal("0.5", NumberT.NumberToShort(0.5f));
+        Assert.Equal("1.2K", NumberT.NumberToShort(1234f));
     }
 
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Editor context-menu helpers to play or stop this object's particle system.
 /// </summary>
-public class TTTT : MonoBehaviour
+public class ParticleTest : MonoBehaviour
 {
     [ContextMenu("Stop")]
     public void Stop()
