@@ -57,7 +57,7 @@ public class AIPlayer : MonoBehaviour
     void LateUpdate()
     {
         if (loginStateOn)
-            transform.position = SingleMono<Player>.Instance.wingmanPos.position;
+            transform.position = Player.Instance.wingmanPos.position;
     }
 
     IEnumerator JoinProcess()
@@ -68,7 +68,7 @@ public class AIPlayer : MonoBehaviour
         {
             yield return null;
             t += Time.deltaTime;
-            transform.position = Vector3.Lerp(from, SingleMono<Player>.Instance.wingmanPos.position, t / moveDuring);
+            transform.position = Vector3.Lerp(from, Player.Instance.wingmanPos.position, t / moveDuring);
         }
         loginStateOn = true;
     }
@@ -78,7 +78,7 @@ public class AIPlayer : MonoBehaviour
         var from = transform.position;
         var to = from;
         // Off the top of the screen.
-        var yRange = SingleMono<GameArea>.Instance.yRangeWorld;
+        var yRange = GameArea.Instance.yRangeWorld;
         to.y = yRange.y + (yRange.y - yRange.x) * 0.2f;
         float t = 0;
         while (t < moveDuring)

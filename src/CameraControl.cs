@@ -19,7 +19,7 @@ public class CameraControl : SingleMono<CameraControl>
     public void Shock()
     {
 
-        if (SingleMono<GameManager>.Instance.saveData.ShakeOn)
+        if (GameManager.Instance.saveData.ShakeOn)
         {
             Debug.LogError("sss");
             transform.DOShakePosition(during, shockForce, Force).OnComplete(() =>

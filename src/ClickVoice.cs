@@ -12,7 +12,7 @@ public class ClickVoice : MonoBehaviour
             // Each button gets its own listener, so buttons added after Start play no click sound.
             but.onClick.AddListener(() =>
             {
-                SingleMono<GameManager>.Instance.PlayAudioClipOneShot(clip, SingletonConfigInResource<GameConfig>.Instance.Voice_click);
+                GameManager.Instance.PlayAudioClipOneShot(clip, GameConfig.Instance.Voice_click);
             });
         }
         var toggles = transform.GetComponentsInChildren<Toggle>();
@@ -22,7 +22,7 @@ public class ClickVoice : MonoBehaviour
             // toggle that changes.
             toggle.onValueChanged.AddListener((b) =>
             {
-                SingleMono<GameManager>.Instance.PlayAudioClipOneShot(clip, SingletonConfigInResource<GameConfig>.Instance.Voice_click);
+                GameManager.Instance.PlayAudioClipOneShot(clip, GameConfig.Instance.Voice_click);
             });
         }
     }

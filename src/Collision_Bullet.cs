@@ -36,13 +36,13 @@ public class Collision_Bullet : CollisionBase
             virus.HitEffect(transform.position, transform.position - virus.transform.position);
 
         var hpBefore = target.CurHp;
-        ulong baseDamage = damageFromPlayer ? SingleMono<Player>.Instance.FireDamage : Damage;
+        ulong baseDamage = damageFromPlayer ? Player.Instance.FireDamage : Damage;
         target.Damage((ulong)Mathf.Ceil(baseDamage * damageP));
         hpTaken += hpBefore - target.CurHp;
 
         if (moneyShot)
         {
-            var gm = SingleMono<GameManager>.Instance;
+            var gm = GameManager.Instance;
             ulong coins = gm.moneyTotalCurLevel / 100;
             gm.LevelMoneyAddWithEffect(coins > 0 ? coins : 1, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara { beginPos = transform.position });
         }

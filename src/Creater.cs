@@ -34,8 +34,8 @@ public class Creater : SingleMono<Creater>
         }
         virusesLive.Clear();
 
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
-        var sd = SingleMono<GameManager>.Instance.saveData;
+        var cfg = GameConfig.Instance;
+        var sd = GameManager.Instance.saveData;
         var row = cfg.levelDataSet[sd.curLevel - 1];
         int count = row.coinDropCount;
         var bornHp = new ulong[count];
@@ -71,8 +71,8 @@ public class Creater : SingleMono<Creater>
     {
         // GameBegin sets the level's coin total after LevelBegin returns.
         yield return null;
-        var gm = SingleMono<GameManager>.Instance;
-        var area = SingleMono<GameArea>.Instance;
+        var gm = GameManager.Instance;
+        var area = GameArea.Instance;
         // A virus pays its DropMoney at its death and each split child half of it, so a size n
         // virus pays about n shares.
         ulong money = gm.moneyTotalCurLevel / (ulong)Mathf.Max(1, sizeTotal);
@@ -80,7 +80,7 @@ public class Creater : SingleMono<Creater>
         for (int i = 0; i < bornHp.Length; i++)
         {
             // No spawning while the player is dying or waiting for a relive.
-            while (SingleMono<Player>.Instance.activeState != Player.ActiveState.Game)
+            while (Player.Instance.activeState != Player.ActiveState.Game)
                 yield return null;
             var v = Instantiate(virusPrefab, transform);
             v.transform.position = Vector2.Lerp(area.insVirusRangeA, area.insVirusRangeB, Random.Range(0f, 1f));
@@ -101,10 +101,10 @@ public class Creater : SingleMono<Creater>
         // Checked here rather than on the death itself, so a level cleared while the player was
         // dying passes after the relive.
         if (levelOn && bornLeft == 0 && virusesLive.Count == 0
-            && SingleMono<Player>.Instance.activeState == Player.ActiveState.Game)
+            && Player.Instance.activeState == Player.ActiveState.Game)
         {
             levelOn = false;
-            SingleMono<GameManager>.Instance.GamePass();
+            GameManager.Instance.GamePass();
         }
     }
 
@@ -131,6 +131,6 @@ public class Creater : SingleMono<Creater>
     {
         hpLeft -= damage < hpLeft ? damage : hpLeft;
         if (hpTotal > 0)
-            SingleMono<GamePlayingWindow>.Instance.FreshLevelProcess((float)hpLeft / hpTotal);
+            GamePlayingWindow.Instance.FreshLevelProcess((float)hpLeft / hpTotal);
     }
 }

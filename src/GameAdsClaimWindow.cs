@@ -45,11 +45,11 @@ public class GameAdsClaimWindow : GameWindowBase<GameAdsClaimWindow>
             });
             p.cbi.Add(TJ.DevKit.EventType.不发奖励, () =>
             {
-                SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+                ShowInfo.Instance.Show("广告播放失败");
             });
             p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
             {
-                SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+                ShowInfo.Instance.Show("广告播放失败");
             });
             p.extraAd = false;
             TJAds.ShowReward(p);

@@ -30,7 +30,7 @@ public static class GameAreaEx
     /// </summary>
     public static GameObject CreateObjInGameArea(this GameObject self, Vector3 pos, Transform parent = null)
     {
-        var res = GameObject.Instantiate(self, parent == null ? SingleMono<GameArea>.Instance.transform : parent);
+        var res = GameObject.Instantiate(self, parent == null ? GameArea.Instance.transform : parent);
         res.transform.position = pos;
         res.SetActive(true);
         return res;
@@ -62,7 +62,7 @@ public class GameArea : SingleMono<GameArea>
     public override SingleMode singleMode { get { return SingleMode.Replace_Old2New; } }
     public void Shock()
     {
-        var config = SingletonConfigInResource<GameConfig>.Instance;
+        var config = GameConfig.Instance;
         transform.DOShakePosition(config.Shock_during, config.Shock_strength, config.Shock_force).OnComplete(() =>
         {
             transform.localPosition = Vector3.zero;

@@ -16,7 +16,7 @@ public class GameBac : SingleMono<GameBac>
     /// </summary>
     public void Shock()
     {
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        var cfg = GameConfig.Instance;
         transform.DOShakePosition(cfg.Shock_during, cfg.Shock_strengthBac, cfg.Shock_force)
             .OnComplete(() =>
             {

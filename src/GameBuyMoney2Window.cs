@@ -20,11 +20,11 @@ public class GameBuyMoney2Window : GameWindowBase<GameBuyMoney2Window>
         p.cbi.Add(TJ.DevKit.EventType.发放奖励, Reward);
         p.cbi.Add(TJ.DevKit.EventType.不发奖励, () =>
         {
-            SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+            ShowInfo.Instance.Show("广告播放失败");
         });
         p.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
         {
-            SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+            ShowInfo.Instance.Show("广告播放失败");
         });
         p.extraAd = false;
         TJAds.ShowReward(p);
@@ -32,10 +32,10 @@ public class GameBuyMoney2Window : GameWindowBase<GameBuyMoney2Window>
 
     void Reward()
     {
-        var sd = SingleMono<GameManager>.Instance.saveData;
+        var sd = GameManager.Instance.saveData;
         sd.Money2AddWithEffect((ulong)rewardMoney2, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { effectCount = rewardMoney2 });
         sd.Save();
         Close();
-        SingleMono<GameMenuWindow>.Instance.OpenBuyMoney2WindowInCd();
+        GameMenuWindow.Instance.OpenBuyMoney2WindowInCd();
     }
 }

@@ -95,7 +95,7 @@ public class GameConfig : SingletonConfigInResource<GameConfig>
     {
         get
         {
-            var curLv = SingleMono<GameManager>.Instance.saveData.curLevel;
+            var curLv = GameManager.Instance.saveData.curLevel;
             return energyLevelInfo.Last(q=>q.level<curLv).maxEnergy;
         }
     }

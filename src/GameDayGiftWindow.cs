@@ -33,7 +33,7 @@ public class GameDayGiftWindow : GameWindowBase<GameDayGiftWindow>
 
     public void SendGifts()
     {
-        var sd = SingleMono<GameManager>.Instance.saveData;
+        var sd = GameManager.Instance.saveData;
         sd.Money2AddWithEffect((ulong)rewardMoney2, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { effectCount = rewardMoney2 });
         sd.EnergyAddWithEffect((ulong)rewardEnergy, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { effectCount = rewardEnergy });
         sd.Save();

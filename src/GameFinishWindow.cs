@@ -18,7 +18,7 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
     {
         base.Show(effectAni);
         toMenuProcess_ins = null;
-        var gm = SingleMono<GameManager>.Instance;
+        var gm = GameManager.Instance;
         titleText.text = gm.gameFin == true ? "闯关成功" : "闯关失败";
         moneyText.text = NumberT.NumberToShort(gm.moneyCurCurLevel);
         gm.saveData.MoneyAddWithEffect(gm.moneyCurCurLevel, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara
@@ -40,18 +40,18 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
 
     IEnumerator ToMenuProcess()
     {
-        var gm = SingleMono<GameManager>.Instance;
+        var gm = GameManager.Instance;
         if (gm.gameFin == true)
         {
             gm.RandomGiftProcess.x += 1;
             if (gm.RandomGiftProcess.x >= gm.RandomGiftProcess.y)
             {
                 gm.RandomGiftProcess.x = 0;
-                yield return SingleMono<GameRandomGiftWindow>.Instance.Process();
+                yield return GameRandomGiftWindow.Instance.Process();
             }
         }
         gm.ToMenu();
-        var menu = SingleMono<GameMenuWindow>.Instance;
+        var menu = GameMenuWindow.Instance;
         menu.StartCoroutine(NewPlayerHelps(menu));
     }
 
@@ -63,8 +63,8 @@ public class GameFinishWindow : GameWindowBase<GameFinishWindow>
     {
         yield return menu.NewPlayerHelpProcess();
         var weaponName = menu.step1_3_2.GetComponent<GameMenuSecondWeaponItem>().weaponName;
-        var unlock = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.First(q => q.weaponName == weaponName).unlockLevel;
-        var sd = SingleMono<GameManager>.Instance.saveData;
+        var unlock = GameConfigWeapon2.Instance.devStars.First(q => q.weaponName == weaponName).unlockLevel;
+        var sd = GameManager.Instance.saveData;
         if (sd.newPlayerHelpFin2 && sd.curLevel >= unlock)
             yield return menu.NewPlayerHelpProcess3();
     }

@@ -29,7 +29,7 @@ public class GameManager : GameManagerBase<GameManager>
     {
         base.Start();
         GameWindowManager.ShowWindowManaged(
-                  SingleMono<GameMenuWindow>.Instance, true, default, WindowAniType.None);
+                  GameMenuWindow.Instance, true, default, WindowAniType.None);
         // Subscribe before reassigning VoiceOn so the handler runs and sets the background music
         // to match the saved setting.
         saveData.VoiceChange += SaveData_VoiceChange;
@@ -54,7 +54,7 @@ public class GameManager : GameManagerBase<GameManager>
             // Offline recovery: minutes away times minuteRecover, e.g. 60 minutes at 0.2 gives 12
             // energy.
             var offlineTime = DateTime.Now - lastOnlineTime.Value;
-            var recoverEnergy = (float)offlineTime.TotalMinutes * SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
+            var recoverEnergy = (float)offlineTime.TotalMinutes * GameConfig.Instance.minuteRecover;
             // A negative span means the clock went backwards; it is then replaced by a large
             // grant.
             if (recoverEnergy < 0)
@@ -74,7 +74,7 @@ IEnumerator TickCountDown()
     {
         // Interval in minutes per energy point, e.g. 0.2 gives 5, so 5:00; 0.3 gives 3.33, so
         // 3:20.
-        var time = 1 / SingletonConfigInResource<GameConfig>.Instance.minuteRecover;
+        var time = 1 / GameConfig.Instance.minuteRecover;
         int minCount = (int)time / 1;
         int secCount = (int)((time % 1) * 60);
 
@@ -83,11 +83,11 @@ IEnumerator TickCountDown()
         while (all.TotalSeconds > 0)
         {
             // The countdown text only shows while energy is below the maximum.
-            SingleMono<GameMenuWindow>.Instance.energyNextText.enabled= saveData.Energy<= SingletonConfigInResource<GameConfig>.Instance.MaxEnergy-1;
+            GameMenuWindow.Instance.energyNextText.enabled= saveData.Energy<= GameConfig.Instance.MaxEnergy-1;
             // Real-time wait, so the countdown keeps running while timeScale is changed.
             yield return new WaitForSecondsRealtime(1);
             all -= reduce;
-            SingleMono<GameMenuWindow>.Instance.energyNextText.text = all.ToString(@"mm\:ss");
+            GameMenuWindow.Instance.energyNextText.text = all.ToString(@"mm\:ss");
         }
     }
     protected override bool Awake()
@@ -111,7 +111,7 @@ IEnumerator TickCountDown()
         {
             // Clips listed in Voice_cdSet are rate-limited by their cdTime; other clips always
             // play.
-            var voiceCd = SingletonConfigInResource<GameConfig>.Instance.Voice_cdSet.FirstOrDefault(q => q.clip == clip);
+            var voiceCd = GameConfig.Instance.Voice_cdSet.FirstOrDefault(q => q.clip == clip);
             if (voiceCd != null)
             {
 
@@ -166,20 +166,20 @@ IEnumerator TickCountDown()
     public void GameBegin()
     {
         TJGsa.Event("GameStart");
-        TJGsa.LevelStart(new TJGsa.Param { id = "level" + SingleMono<GameManager>.Instance.saveData.curLevel });
+        TJGsa.LevelStart(new TJGsa.Param { id = "level" + GameManager.Instance.saveData.curLevel });
 
         leftReliveChance = 1;
         //最大掉落=从配置表里得到
-        toolItemDropLeft= SingletonConfigInResource<GameConfig>.Instance.toolItem_maxLevelDrop;
-        GameWindowManager.ShowWindowManaged(SingleMono<GamePlayingWindow>.Instance, true);
-        SingleMono<Player>.Instance.LevelBegin();
-        SingleMono<Creater>.Instance.LevelBegin();
-        SingleMono<GamePlayingWindow>.Instance.FreshLevelInfo();
-        SingleMono<GamePlayingWindow>.Instance.FreshLevelProcess(1);
+        toolItemDropLeft= GameConfig.Instance.toolItem_maxLevelDrop;
+        GameWindowManager.ShowWindowManaged(GamePlayingWindow.Instance, true);
+        Player.Instance.LevelBegin();
+        Creater.Instance.LevelBegin();
+        GamePlayingWindow.Instance.FreshLevelInfo();
+        GamePlayingWindow.Instance.FreshLevelProcess(1);
 
-        var cur = SingleMono<GameManager>.Instance.saveData;
-        var virusCount = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[cur.curLevel-1].coinDropCount;
-        var coinPre = SingletonConfigInResource<GameConfig>.Instance.developDataSet[cur.dLv_coinValue-1].coinValue ;
+        var cur = GameManager.Instance.saveData;
+        var virusCount = GameConfig.Instance.levelDataSet[cur.curLevel-1].coinDropCount;
+        var coinPre = GameConfig.Instance.developDataSet[cur.dLv_coinValue-1].coinValue ;
         // Total coins: drop count times coin value, e.g. 20 drops at 5 gives 100.
         moneyTotalCurLevel = (ulong)virusCount * coinPre;
         moneyCurCurLevel = 0;
@@ -189,7 +189,7 @@ IEnumerator TickCountDown()
     {
         // Restores normal speed in case the level ended while slowed or paused.
         Time.timeScale = 1;
-        SingleMono<Player>.Instance.LevelEnd();
+        Player.Instance.LevelEnd();
         saveData.Save();
         // gameFin must be set before this call or Value throws.
         if (gameFin.Value)
@@ -197,12 +197,12 @@ IEnumerator TickCountDown()
             gamePassCount++;
             // curLevel was already incremented on a pass, so the level just finished is curLevel -
             // 1.
-            TJGsa.LevelFinish(new TJGsa.Param { id = "level" + (SingleMono<GameManager>.Instance.saveData.curLevel-1) });
+            TJGsa.LevelFinish(new TJGsa.Param { id = "level" + (GameManager.Instance.saveData.curLevel-1) });
         }
         else
         {
             gameFailCount++;
-            TJGsa.LevelFail(new TJGsa.Param { id = "level" + SingleMono<GameManager>.Instance.saveData.curLevel });
+            TJGsa.LevelFail(new TJGsa.Param { id = "level" + GameManager.Instance.saveData.curLevel });
         }
     }
     internal UnityEngine.Vector2Int RandomGiftProcess=new UnityEngine.Vector2Int(0,5);
@@ -213,13 +213,13 @@ IEnumerator TickCountDown()
     }
     IEnumerator GameFailProcess()
     {
-        SingleMono<GamePlayingWindow>.Instance.pauseMask.enabled = false;
-        yield return StartCoroutine(  SingleMono<Player>.Instance.DeathReasonShow());
+        GamePlayingWindow.Instance.pauseMask.enabled = false;
+        yield return StartCoroutine(  Player.Instance.DeathReasonShow());
         // One revive offer per level; the revive window carries on, so the real failure runs
         // later.
         if (leftReliveChance > 0)
         {
-            SingleMono<GameReliveWindow>.Instance.Show();
+            GameReliveWindow.Instance.Show();
             yield break;
         }   
 
@@ -232,27 +232,27 @@ IEnumerator TickCountDown()
     }
     IEnumerator GameFailRealProcess()
     {
-        yield return StartCoroutine(SingleMono<Player>.Instance.DeathReasonShowDeathProcess());
+        yield return StartCoroutine(Player.Instance.DeathReasonShowDeathProcess());
         yield return new WaitForSecondsRealtime(1);
         // A loss lowers the difficulty multiplier, clamped to the config range.
-        saveData.HardLvOffsetHP -=SingletonConfigInResource<GameConfig>.Instance.HardLevelOffset_failReduce;
+        saveData.HardLvOffsetHP -=GameConfig.Instance.HardLevelOffset_failReduce;
         gameFin = false;
-        GameWindowManager.ShowWindowManaged(SingleMono<GameFinishWindow>.Instance, true);
+        GameWindowManager.ShowWindowManaged(GameFinishWindow.Instance, true);
         GameEnd();
         yield break;
     }
     public void GamePass()
     {
         gameFin = true;
-        saveData.HardLvOffsetHP += SingletonConfigInResource<GameConfig>.Instance.HardLevelOffset_passLevelAdd;
+        saveData.HardLvOffsetHP += GameConfig.Instance.HardLevelOffset_passLevelAdd;
         // After a pass the multiplier never stays below 1.
         if (saveData.HardLvOffsetHP < 1)
         {
             saveData.HardLvOffsetHP = 1;
         }
         // Level advances and is saved before GameEnd, which reports curLevel - 1.
-        SingleMono<GameManager>.Instance.saveData.curLevel++;
-        SingleMono<GameManager>.Instance.saveData.Save();
+        GameManager.Instance.saveData.curLevel++;
+        GameManager.Instance.saveData.Save();
         GameEnd();
          StartCoroutine(GamePassProcess());
 
@@ -260,21 +260,21 @@ IEnumerator TickCountDown()
     IEnumerator GamePassProcess()
     {
         yield return new WaitForSecondsRealtime(0.7f);
-        GameWindowManager.ShowWindowManaged(SingleMono<GameFinishWindow>.Instance, true);
+        GameWindowManager.ShowWindowManaged(GameFinishWindow.Instance, true);
 
     }
     public void ToMenu()
     {
-        GameWindowManager.ShowWindowManaged(SingleMono<GameMenuWindow>.Instance, true);
+        GameWindowManager.ShowWindowManaged(GameMenuWindow.Instance, true);
         if (saveData.marked)
             return;
         // The rating prompt needs level above 7, a new day and MarkOn, and stores today so it
         // shows once a day.
         if (saveData.curLevel > 7 &&  CheckNewDay()
-            && SingleMono<GameManager>.Instance.MarkOn)
+            && GameManager.Instance.MarkOn)
         {
             PlayerPrefs.SetInt("markDay", DateTime.Now.DayOfYear);
-            SingleMono<GameMarkWindow>.Instance.Invoke("Show",0.5f);
+            GameMarkWindow.Instance.Invoke("Show",0.5f);
         }
     }
     /// <summary>

@@ -17,7 +17,7 @@ public class GameMarkWindow : GameWindowBase<GameMarkWindow>
 
     public void Mark()
     {
-        var gm = SingleMono<GameManager>.Instance;
+        var gm = GameManager.Instance;
         gm.saveData.marked = true;
         gm.saveData.Save();
         RateApp.Open(gm.markChannel);

@@ -23,14 +23,14 @@ public class GameMenuSecondWeaponItem : MonoBehaviour
     {
         if (!on)
             return;
-        var w2 = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.First(q => q.weaponName == weaponName);
-        if (SingleMono<GameManager>.Instance.saveData.curLevel >= w2.unlockLevel)
+        var w2 = GameConfigWeapon2.Instance.devStars.First(q => q.weaponName == weaponName);
+        if (GameManager.Instance.saveData.curLevel >= w2.unlockLevel)
         {
-            SingleMono<GameMenuWindow>.Instance.SelectSecondWeapon(weaponName);
+            GameMenuWindow.Instance.SelectSecondWeapon(weaponName);
         }
         else
         {
-            SingleMono<ShowInfo>.Instance.Show($"第{w2.unlockLevel}关解锁");
+            ShowInfo.Instance.Show($"第{w2.unlockLevel}关解锁");
             toggle.isOn = false;
         }
     }

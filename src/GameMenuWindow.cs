@@ -94,7 +94,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     public void ClickPlay()
     {
         var sd = GameManager.Instance.saveData;
-        var e = SingletonConfigInResource<GameConfig>.Instance.playGameCost;
+        var e = GameConfig.Instance.playGameCost;
         if (sd.Energy < e)
         {
             ShowInfo.Instance.Show("体力不足");
@@ -133,7 +133,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_fireSpeed = i;
-        var d = SingletonConfigInResource<GameConfig>.Instance.developDataSet[i - 1];
+        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshFireSpeed();
     }
     public void DevFireSpeed()
@@ -141,7 +141,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         var sd = GameManager.Instance.saveData;
         // Save levels start at 1 and the config table index is level - 1, so Lv1 reads
         // developDataSet[0].
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireSpeed - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_fireSpeed - 1];
         // Money is checked before deducting, because Money is ulong and subtracting past zero
         // would wrap around.
         if (sd.Money < v.fireSpeedNextCost)
@@ -166,7 +166,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     void FreshFireSpeed()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireSpeed - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_fireSpeed - 1];
         fireSpeedInfoDev.text = NumberT.NumberToShort(v.fireSpeedNextCost);
         fireSpeedLv.text = $"射速(Lv{sd.dLv_fireSpeed})";
         fireSpeedValue.text = v.fireSpeed.ToString();
@@ -179,13 +179,13 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_fireDamage = i;
-        var d = SingletonConfigInResource<GameConfig>.Instance.developDataSet[i - 1];
+        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshFireDamage();
     }
     public void DevFireDamage()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireDamage - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_fireDamage - 1];
         if (sd.Money < v.fireDamageNextCost)
         {
             ShowInfo.Instance.Show("金币不足");
@@ -207,7 +207,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     void FreshFireDamage()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_fireDamage - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_fireDamage - 1];
         fireDamageInfoDev.text = NumberT.NumberToShort(v.fireDamageNextCost);
         fireDamageLv.text = $"伤害(Lv{sd.dLv_fireDamage})";
         fireDamageValue.text = NumberT.NumberToShort(v.fireDamage);
@@ -223,13 +223,13 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_coinValue = i;
-        var d = SingletonConfigInResource<GameConfig>.Instance.developDataSet[i - 1];
+        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshCoinValue();
     }
     public void DevSetCoinValue()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_coinValue - 1];
         if (sd.Money < v.coinValueNextCost)
         {
             OpenMoney2ToMoneyWindow();
@@ -251,7 +251,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     void FreshCoinValue()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_coinValue - 1];
         coinValueInfoDev.text = NumberT.NumberToShort(v.coinValueNextCost);
         if (coinValueLv)
             coinValueLv.text = $"金币价值(Lv{sd.dLv_coinValue})";
@@ -266,13 +266,13 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_coinValue2 = i;
-        var d = SingletonConfigInResource<GameConfig>.Instance.developDataSet[i - 1];
+        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshCoinValue2();
     }
     public void DevSetCoinValue2()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue2 - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_coinValue2 - 1];
         if (sd.Money < v.coinValueNextCost2)
         {
             OpenMoney2ToMoneyWindow();
@@ -294,7 +294,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     void FreshCoinValue2()
     {
         var sd = GameManager.Instance.saveData;
-        var v = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue2 - 1];
+        var v = GameConfig.Instance.developDataSet[sd.dLv_coinValue2 - 1];
         coinValueInfoDev2.text = NumberT.NumberToShort(v.coinValueNextCost2);
         if (coinValueLv2)
             coinValueLv2.text = $"离线收益(Lv{sd.dLv_coinValue2})";
@@ -424,7 +424,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
 
     IEnumerator TimeMoneyBeat()
     {
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        var cfg = GameConfig.Instance;
         var sd = GameManager.Instance.saveData;
         var gm = GameManager.Instance;
         float t;
@@ -449,7 +449,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
 
     private void FreshTimeMoneyShow()
     {
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        var cfg = GameConfig.Instance;
         var sd = GameManager.Instance.saveData;
         var gm = GameManager.Instance;
         // Half of one payout interval is added to the elapsed time, so the count of intervals
@@ -590,7 +590,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
         {
             i.SetActive(true);
         }
-        var w2f = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.FirstOrDefault(q => q.weaponName == weaponName);
+        var w2f = GameConfigWeapon2.Instance.devStars.FirstOrDefault(q => q.weaponName == weaponName);
         GameManager.Instance.saveData.curSelectWeapon2 = weaponName;
         var cur = GetCurWeapon2Save();
         // First throws when no menu item has this weapon name.
@@ -619,7 +619,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     public void DevSecondWeapon(bool paraA)
     {
         var sd = GameManager.Instance.saveData;
-        var w2f = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.FirstOrDefault(q => q.weaponName == SecondWeaponNameCur);
+        var w2f = GameConfigWeapon2.Instance.devStars.FirstOrDefault(q => q.weaponName == SecondWeaponNameCur);
         var cs = GetCurWeapon2Save();
 
 
@@ -677,7 +677,7 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     void FreshSecondWeaponUpdate()
     {
         var sd = GameManager.Instance.saveData;
-        var w2f = SingletonConfigInResource<GameConfigWeapon2>.Instance.devStars.FirstOrDefault(q => q.weaponName == SecondWeaponNameCur);
+        var w2f = GameConfigWeapon2.Instance.devStars.FirstOrDefault(q => q.weaponName == SecondWeaponNameCur);
 
         var cs = GetCurWeapon2Save();
 

@@ -7,18 +7,18 @@ public partial class GameMoney2Window<T>
     /// </summary>
     public void Yes()
     {
-        var sd = SingleMono<GameManager>.Instance.saveData;
+        var sd = GameManager.Instance.saveData;
         var n = (ulong)slider.value;
         if (sd.Money2 < n)
         {
-            SingleMono<ShowInfo>.Instance.Show("钻石不足");
+            ShowInfo.Instance.Show("钻石不足");
             return;
         }
         sd.Money2 -= n;
         var para = new SaveData.MoneyChangePara { beginPos = effectBeginPos?.position, effectCount = 10 };
         if (transMoneyElseEnergy)
         {
-            var coinValue = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
+            var coinValue = GameConfig.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
             sd.MoneyAddWithEffect(n * 500 * coinValue, SaveData.MoneyEffect.FlyMoney, para);
         }
         else

@@ -44,7 +44,7 @@ public partial class GameMoney2Window<T> : GameWindowBase<T> where T : GameMoney
         {
             // Each gem buys 500 coins scaled by the current coin-value level, e.g. 3 gems at
             // coinValue 2 shows 3000; dLv_coinValue must be at least 1 since it indexes from zero.
-            textGot.text = "兑换" + NumberT.NumberToShort((ulong)n * 500 * SingletonConfigInResource<GameConfig>.Instance.developDataSet[SingleMono<GameManager>.Instance.saveData.dLv_coinValue - 1].coinValue, "0.0");
+            textGot.text = "兑换" + NumberT.NumberToShort((ulong)n * 500 * GameConfig.Instance.developDataSet[GameManager.Instance.saveData.dLv_coinValue - 1].coinValue, "0.0");
         }
         else
         {

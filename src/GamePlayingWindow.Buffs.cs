@@ -88,7 +88,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
     {
         // Restarting a running buff stops its coroutine first, so its end callback does not run
         // and the old entry stays until the new one ends.
-        SingleMono<Player>.Instance.fireSpeedFixed.Add(fireSpeedAdd, SingletonConfigInResource<GameConfig>.Instance.developDataSet[99].fireSpeed);
+        Player.Instance.fireSpeedFixed.Add(fireSpeedAdd, GameConfig.Instance.developDataSet[99].fireSpeed);
         if (buffProcess_fireSpeedAdd != null)
         {
             StopCoroutine(buffProcess_fireSpeedAdd);
@@ -96,7 +96,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         buffProcess_fireSpeedAdd = StartCoroutine(BuffProcess(fireSpeedAdd, () =>
         {
             buffProcess_fireSpeedAdd = null;
-            SingleMono<Player>.Instance.fireSpeedFixed.Remove(fireSpeedAdd);
+            Player.Instance.fireSpeedFixed.Remove(fireSpeedAdd);
         }));
     }
 
@@ -172,7 +172,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         // Add, unlike the indexer used for virusSlow, is called again on every retrigger while the
         // previous entry is still present.
         virusSizeEnv.Add(virusBig, 1.5f);
-        foreach (var v in SingleMono<Creater>.Instance.virusesLive)
+        foreach (var v in Creater.Instance.virusesLive)
         {
             // Reassigning SizeLevel to itself forces each live virus to reapply its size with the
             // new environment factor.
@@ -186,7 +186,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             // Same self-assignment after removal so live viruses shrink back.
             virusSizeEnv.Remove(virusBig);
-            foreach (var v in SingleMono<Creater>.Instance.virusesLive)
+            foreach (var v in Creater.Instance.virusesLive)
             {
                 v.SizeLevel = v.SizeLevel;//进行变换
             }
@@ -196,14 +196,14 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
     [ContextMenu("Buff_playerSlow")]
     public void Buff_playerSlow()
     {
-        SingleMono<Player>.Instance.speeds.Add(playerSlow, 0.3f);
+        Player.Instance.speeds.Add(playerSlow, 0.3f);
         if (buffProcess_playerSlow != null)
         {
             StopCoroutine(buffProcess_playerSlow);
         }
         buffProcess_playerSlow = StartCoroutine(BuffProcess(playerSlow, () =>
         {
-            SingleMono<Player>.Instance.speeds.Remove(playerSlow);
+            Player.Instance.speeds.Remove(playerSlow);
         }));
     }
 
@@ -237,14 +237,14 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
     [ContextMenu("Buff_shield")]
     public void Buff_shield()
     {
-        SingleMono<Player>.Instance.Lock_shieldOn.Add(shield);
+        Player.Instance.Lock_shieldOn.Add(shield);
         if (buffProcess_shield != null)
         {
             StopCoroutine(buffProcess_shield);
         }
         buffProcess_shield = StartCoroutine(BuffProcess(shield, () =>
         {
-            SingleMono<Player>.Instance.Lock_shieldOn.Remove(shield);
+            Player.Instance.Lock_shieldOn.Remove(shield);
         }));
     }
 }

@@ -36,7 +36,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
     internal AIPlayer aiIns;
     public void ToMenu()
     {
-        SingleMono<GameManager>.Instance.GameFailReal();
+        GameManager.Instance.GameFailReal();
     }
     public override void Show(WindowAniType? effectAni = null)
     {
@@ -52,7 +52,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             StopCoroutine(PauseProcess_ins);
         }
-        SingleMono<Player>.Instance.OnTouchUp();
+        Player.Instance.OnTouchUp();
         // Restores normal time, since closing may happen while the touch-up slowdown is active.
         Time.timeScale = 1;
     }
@@ -64,21 +64,21 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
     }
     public void FreshLevelInfo()
     {
-        SingleMono<GameMenuWindow>.Instance.FreshLevelInfoC(textsLevelInfo, headsLevelInfo);
+        GameMenuWindow.Instance.FreshLevelInfoC(textsLevelInfo, headsLevelInfo);
     }
     public void TestPassLevel()
     {
         Time.timeScale = 1;
-        SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
-        int count = SingletonConfigInResource<GameConfig>.Instance.levelDataSet[sd.curLevel - 1].coinDropCount;
+        SaveData2 sd = GameManager.Instance.saveData;
+        int count = GameConfig.Instance.levelDataSet[sd.curLevel - 1].coinDropCount;
 
-        ulong devVal = SingletonConfigInResource<GameConfig>.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
+        ulong devVal = GameConfig.Instance.developDataSet[sd.dLv_coinValue - 1].coinValue;
         // Coins earned equal the level's drop count times the coin value, e.g. 40 drops at 25
         // gives 1000.
         ulong money = (ulong)count * devVal;
         sd.Money += money;
-        SingleMono<ShowInfo>.Instance.Show("当前关卡取得金币" + NumberT.NumberToShort(money, "0.0"));
-        SingleMono<GameManager>.Instance.GamePass();
+        ShowInfo.Instance.Show("当前关卡取得金币" + NumberT.NumberToShort(money, "0.0"));
+        GameManager.Instance.GamePass();
     }
     #region GameInfo
     [ContextMenu("Test")]
@@ -101,7 +101,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
 
     public IEnumerator ShowNewPlayerHelp()
     {
-        SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
+        SaveData2 sd = GameManager.Instance.saveData;
         if (sd.newPlayerHelpFin)
         {
             yield break;
@@ -109,7 +109,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         // Realtime wait so the delay ignores any slowdown already applied.
         yield return new WaitForSecondsRealtime(2f);
         sd.newPlayerHelpFin = true;
-        SingleMono<Player>.Instance.OnTouchUp();
+        Player.Instance.OnTouchUp();
         newPlayerHelpProcessing = true;
         // A zero speed factor freezes viruses until CloseNewPlayerHelp removes it.
         virusSpeedEnv.Add(newPlayerHelp, 0);
@@ -132,7 +132,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             return;
         }
-        if(SingleMono<Player>.Instance.activeState!=Player.ActiveState.Game)
+        if(Player.Instance.activeState!=Player.ActiveState.Game)
         {
             return;
         }
@@ -140,7 +140,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             StopCoroutine(PauseProcess_ins);
         }
-        SingleMono<Player>.Instance.OnTouchDown();
+        Player.Instance.OnTouchDown();
         // Touching again cancels the slowdown at once instead of fading back.
         Time.timeScale = 1;
         pauseMask.enabled = false;
@@ -152,7 +152,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             return;
         }
-        if (SingleMono<Player>.Instance.activeState != Player.ActiveState.Game)
+        if (Player.Instance.activeState != Player.ActiveState.Game)
         {
             return;
         }
@@ -170,7 +170,7 @@ public partial class GamePlayingWindow : GameWindowBase<GamePlayingWindow>
         {
             StopCoroutine(PauseProcess_ins);
         }
-        SingleMono<Player>.Instance.OnTouchUp();
+        Player.Instance.OnTouchUp();
         PauseProcess_ins = StartCoroutine(PauseProcess());
     }
     IEnumerator PauseProcess()

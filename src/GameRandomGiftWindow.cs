@@ -32,12 +32,12 @@ public class GameRandomGiftWindow : GameWindowBase<GameRandomGiftWindow>
     {
         ulong gift = (ulong)select.gift;
         // With moneyCurCurLevel 200 and a gift of 7, the payout is 1400.
-        SingleMono<GameManager>.Instance.saveData.MoneyAddWithEffect(SingleMono<GameManager>.Instance.moneyCurCurLevel * gift, GameD.SaveData.MoneyEffect.FlyMoney, new GameD.SaveData.MoneyChangePara() { beginPos = effectBeginPos.position, beginPosIsScreenPos = false, effectCount = 50 });
+        GameManager.Instance.saveData.MoneyAddWithEffect(GameManager.Instance.moneyCurCurLevel * gift, GameD.SaveData.MoneyEffect.FlyMoney, new GameD.SaveData.MoneyChangePara() { beginPos = effectBeginPos.position, beginPosIsScreenPos = false, effectCount = 50 });
 
         TJGsa.Bonus(new TJGsa.Param()
         {
             source = 6,
-            coin = (float)(SingleMono<GameManager>.Instance.moneyCurCurLevel * gift)
+            coin = (float)(GameManager.Instance.moneyCurCurLevel * gift)
         });
         aniProcessing = false;
     }

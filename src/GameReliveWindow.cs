@@ -14,11 +14,11 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
         reliveButton.onClick.AddListener(Relive);
         reliveButtonRuby.onClick.AddListener(() =>
         {
-            SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
+            SaveData2 sd = GameManager.Instance.saveData;
             // Reviving with gems costs 3; saved at once so the spend is persisted.
             if (sd.Money2 < 3)
             {
-                SingleMono<ShowInfo>.Instance.Show("钻石不足");
+                ShowInfo.Instance.Show("钻石不足");
                 return;
             }
             sd.Money2 -= 3;
@@ -56,13 +56,13 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
         }
         Close();
         yield return new WaitForSecondsRealtime(0.5f);
-        SingleMono<GameManager>.Instance.GameFailReal();
+        GameManager.Instance.GameFailReal();
     }
     IEnumerator AdsFailProcess()
     {
         yield return new WaitForSecondsRealtime(2f);
         countDownPauseWaitAds = false;
-        SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+        ShowInfo.Instance.Show("广告播放失败");
     }
     public void Relive()
     {
@@ -83,7 +83,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
         adsPara.cbi.Add(TJ.DevKit.EventType.没有广告, () =>
         {
             countDownPauseWaitAds = false;
-            SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+            ShowInfo.Instance.Show("广告播放失败");
         });
         // Closing without a reward reopens the countdown and reports failure.
         adsPara.cbi.Add(TJ.DevKit.EventType.关闭, () =>
@@ -93,7 +93,7 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
             {
                 countDownPauseWaitAds = false;
 
-                SingleMono<ShowInfo>.Instance.Show("广告播放失败");
+                ShowInfo.Instance.Show("广告播放失败");
                 return;
             }
         });
@@ -104,15 +104,15 @@ public class GameReliveWindow : GameWindowBase<GameReliveWindow>
     {
         // Stops the countdown so it cannot close the window and fail the run after the revive.
         StopAllCoroutines();
-        SingleMono<Player>.Instance.DeathReasonShowRelive();
-        SingleMono<GameManager>.Instance.leftReliveChance--;
+        Player.Instance.DeathReasonShowRelive();
+        GameManager.Instance.leftReliveChance--;
         Close();
         // The state must be Game before TouchDown, which ignores input in any other state.
-        SingleMono<Player>.Instance.activeState = Player.ActiveState.Game;
-        SingleMono<GamePlayingWindow>.Instance.TouchDown();
+        Player.Instance.activeState = Player.ActiveState.Game;
+        GamePlayingWindow.Instance.TouchDown();
         // Grants the shield buff for protection right after reviving.
-        SingleMono<GamePlayingWindow>.Instance.Buff_shield();
-        SingleMono<Player>.Instance.SimulateTouchDown();
+        GamePlayingWindow.Instance.Buff_shield();
+        Player.Instance.SimulateTouchDown();
         TJGsa.Event("ADRevive");
     }
 }

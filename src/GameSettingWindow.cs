@@ -22,7 +22,7 @@ public class GameSettingWindow : GameWindowBase<GameSettingWindow>
         {
             return false;
         }
-        SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
+        SaveData2 sd = GameManager.Instance.saveData;
         shock.isOn = sd.ShakeOn;
         voice.isOn = sd.VoiceOn;
         // Keeps the toggles in sync when the settings change elsewhere.
@@ -41,13 +41,13 @@ public class GameSettingWindow : GameWindowBase<GameSettingWindow>
 
     private void Sd_ShockChange()
     {
-        SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
+        SaveData2 sd = GameManager.Instance.saveData;
         shock.isOn = sd.ShakeOn;
     }
 
     private void Sd_VoiceChange()
     {
-        SaveData2 sd = SingleMono<GameManager>.Instance.saveData;
+        SaveData2 sd = GameManager.Instance.saveData;
         voice.isOn = sd.VoiceOn;
     }
 }

@@ -36,14 +36,14 @@ public class GameShopWindow : GameWindowBase<GameShopWindow>
     protected override bool MainGroupManaged => true;
     public void BackToMenu()
     {
-        SingleMono<GameMenuWindow>.Instance.playerNotInitGame = true;
-        GameWindowManager.ShowWindowManaged(SingleMono<GameMenuWindow>.Instance, true, WindowAniType.R2LFade, WindowAniType.R2LFade);
+        GameMenuWindow.Instance.playerNotInitGame = true;
+        GameWindowManager.ShowWindowManaged(GameMenuWindow.Instance, true, WindowAniType.R2LFade, WindowAniType.R2LFade);
     }
     #endregion
 
     internal void GetVipReward(out int ruby, out int energy)
     {
-        var data = SingleMono<GameManager>.Instance.saveData;
+        var data = GameManager.Instance.saveData;
         ruby = VIPItemsRewardMoney2[data.curVIPTypeIndex];
         energy = VIPItemsRewardEnergy[data.curVIPTypeIndex];
     }
@@ -95,7 +95,7 @@ public class GameShopWindow : GameWindowBase<GameShopWindow>
                     TJIap.Consume(item);
                     if (item.product.name.Contains("Day1"))
                     {
-                        SingleMono<GameDayGiftWindow>.Instance.SendGifts();
+                        GameDayGiftWindow.Instance.SendGifts();
                     }
                     else
                     {
@@ -112,7 +112,7 @@ public class GameShopWindow : GameWindowBase<GameShopWindow>
     }
     private void FreshVipInfo()
     {
-        var data = SingleMono<GameManager>.Instance.saveData;
+        var data = GameManager.Instance.saveData;
 
         string text = "";
         if (data.curVIPTypeIndex == 0)
@@ -148,7 +148,7 @@ public class GameShopWindow : GameWindowBase<GameShopWindow>
         {
             if (SingleMono<GameManager>.Instance.saveData.VIPLeftDay > 0)
             {
-                SingleMono<ShowInfo>.Instance.Show("存在已生效的VIP");
+                ShowInfo.Instance.Show("存在已生效的VIP");
                 return;
             }
         }
@@ -200,20 +200,20 @@ public class GameShopWindow : GameWindowBase<GameShopWindow>
         {
             effPos = money2EffectPos[index];
         }
-        var dat = SingleMono<GameManager>.Instance.saveData;
+        var dat = GameManager.Instance.saveData;
         if (rubyElseVIP)
         {
             var rubyAdd = money2ItemReward[index] + money2ItemRewardEx[index];
             dat.Money2AddWithEffect((ulong)rubyAdd, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { beginPos = effPos?.position, effectCount = money2ItemPrice[index] * 2 });
-            SingleMono<ShowInfo>.Instance.Show("获得了钻石");
+            ShowInfo.Instance.Show("获得了钻石");
         }
         else
         {
             dat.VIPEndDay = DateTime.Now.DayOfYear + VIPDays[index];
             dat.curVIPTypeIndex = index;
             FreshVipInfo();
-            SingleMono<ShowInfo>.Instance.Show("取得了VIP资格");
-            SingleMono<GameVIPGiftWindow>.Instance.Show();
+            ShowInfo.Instance.Show("取得了VIP资格");
+            GameVIPGiftWindow.Instance.Show();
         }
 
         dat.Save();

@@ -22,7 +22,7 @@ public class GameVIPGiftWindow : GameWindowBase<GameVIPGiftWindow>
     }
     private void FreshInfo()
     {
-        var data = SingleMono<GameManager>.Instance.saveData;
+        var data = GameManager.Instance.saveData;
         int day = DateTime.Now.DayOfYear;
         if (data.VIPClaimLastDay == day)
         {
@@ -34,7 +34,7 @@ public class GameVIPGiftWindow : GameWindowBase<GameVIPGiftWindow>
         }
         {
             int ruby, energy;
-            SingleMono<GameShopWindow>.Instance.GetVipReward(out ruby, out energy);
+            GameShopWindow.Instance.GetVipReward(out ruby, out energy);
             RubyText.text = string.Format("X{0}", ruby);
             EnergyText.text = string.Format("X{0}", energy);
         }
@@ -68,27 +68,27 @@ public class GameVIPGiftWindow : GameWindowBase<GameVIPGiftWindow>
     {
         ClaimButton.onClick.AddListener(Claim);
 
-        var data = SingleMono<GameManager>.Instance.saveData;
+        var data = GameManager.Instance.saveData;
     }
     private void Claim()
     {
-        var data = SingleMono<GameManager>.Instance.saveData;
+        var data = GameManager.Instance.saveData;
         if (data.VIPLeftDay <= 0)
         {
             Close();
-            GameWindowManager.ShowWindowManaged(SingleMono<GameShopWindow>.Instance, true, null, null);
+            GameWindowManager.ShowWindowManaged(GameShopWindow.Instance, true, null, null);
             return;
         }
         int day = DateTime.Now.DayOfYear;
         if (data.VIPClaimLastDay == day)
         {
-            SingleMono<ShowInfo>.Instance.Show("今日已领取");
+            ShowInfo.Instance.Show("今日已领取");
             return;
         }
         data.VIPClaimLastDay = day;
         {
             int ruby, energy;
-            SingleMono<GameShopWindow>.Instance.GetVipReward(out ruby, out energy);
+            GameShopWindow.Instance.GetVipReward(out ruby, out energy);
             data.Money2AddWithEffect((ulong)ruby, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { beginPos = rubyEffectPos?.position });
             data.EnergyAddWithEffect((ulong)energy, SaveData.MoneyEffect.FlyMoney2, new SaveData.MoneyChangePara { beginPos = energyEffectPos?.position });
         }

@@ -7,7 +7,7 @@ public class GiftRoot : MonoBehaviour
     /// </summary>
     public void SendGiftOnAniEnd()
     {
-        SingleMono<GameRandomGiftWindow>.Instance.SendGiftOnAniEnd();
+        GameRandomGiftWindow.Instance.SendGiftOnAniEnd();
 
     }
 }

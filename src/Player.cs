@@ -97,7 +97,7 @@ public class Player : SingleMono<Player>, IFuncHP
     IEnumerator LevelPrepareProcess()
     {
         float t = 0;
-        var posA = (Vector2)SingleMono<GameArea>.Instance.PlayerEnterPoint.position;
+        var posA = (Vector2)GameArea.Instance.PlayerEnterPoint.position;
         posA.x = beginPos.x;
         while (t < 0.65f)
         {
@@ -118,8 +118,8 @@ public class Player : SingleMono<Player>, IFuncHP
         this.rPosGame = this.transform.position = beginPos;
 
         // Upgrade levels are 1-based; a level of 0 would index -1 and throw.
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
-        var saveData = SingleMono<GameManager>.Instance.saveData;
+        var cfg = GameConfig.Instance;
+        var saveData = GameManager.Instance.saveData;
         FireSpeed = cfg.developDataSet[saveData.dLv_fireSpeed - 1].fireSpeed;
         FireDamage = cfg.developDataSet[saveData.dLv_fireDamage - 1].fireDamage;
         
@@ -142,7 +142,7 @@ public class Player : SingleMono<Player>, IFuncHP
     /// </summary>
     public void LevelEnd()
     {
-        if (SingleMono<GameManager>.Instance.gameFin.Value)
+        if (GameManager.Instance.gameFin.Value)
         {
             StartCoroutine(LevelPassProcess());
             activeState = ActiveState.LoseControl;
@@ -157,7 +157,7 @@ public class Player : SingleMono<Player>, IFuncHP
     public void OpenUIPosMove()
     {
         var p = transform.position;
-        p.y = SingleMono<GameArea>.Instance.PlayerOpenUIPoint.position.y;
+        p.y = GameArea.Instance.PlayerOpenUIPoint.position.y;
         rPosUI = p;
     }
 
@@ -210,9 +210,9 @@ public class Player : SingleMono<Player>, IFuncHP
             }
         });
 
-        cam = SingleMono<GameArea>.Instance.gameCamera;
-        xRangeWorld = SingleMono<GameArea>.Instance.xRangeWorld;
-        yRangeWorld = SingleMono<GameArea>.Instance.yRangeWorld;
+        cam = GameArea.Instance.gameCamera;
+        xRangeWorld = GameArea.Instance.xRangeWorld;
+        yRangeWorld = GameArea.Instance.yRangeWorld;
         // Shrinks the allowed area inward by MoveEdgeDis on every side; e.g. x range (-100, 100)
         // with 30 becomes (-70, 70).
         xRangeWorld.x += MoveEdgeDis; yRangeWorld.x += MoveEdgeDis;
@@ -276,7 +276,7 @@ public class Player : SingleMono<Player>, IFuncHP
         Vector3? mp = null;
         if (Input.touchCount > 0) mp = Input.GetTouch(0).position;
         if (Input.GetKey(KeyCode.Mouse0)) mp = Input.mousePosition;
-        SingleMono<GamePlayingWindow>.Instance.TouchDown();
+        GamePlayingWindow.Instance.TouchDown();
         this.inputPos = mp;
     }
 
@@ -294,7 +294,7 @@ public class Player : SingleMono<Player>, IFuncHP
         {
             if (mousePos.HasValue)
             {
-                SingleMono<GamePlayingWindow>.Instance.TouchDown();
+                GamePlayingWindow.Instance.TouchDown();
             }
             else
             {
@@ -304,7 +304,7 @@ public class Player : SingleMono<Player>, IFuncHP
                 }
                 else
                 {
-                    SingleMono<GamePlayingWindow>.Instance.TouchUp();
+                    GamePlayingWindow.Instance.TouchUp();
                 }
             }
         }
@@ -348,7 +348,7 @@ public class Player : SingleMono<Player>, IFuncHP
         var u = speeds.TotalValueMultiply;
         // In Game the speed multiplier is floored at 0.3 so slow debuffs cannot stop the ship; UI
         // moves use the config speed.
-        var moveSpeed = Time.deltaTime * (activeState == ActiveState.Game ? (u > .3f ? u : .3f) : SingletonConfigInResource<GameConfig>.Instance.playerUIMoveSpeed);
+        var moveSpeed = Time.deltaTime * (activeState == ActiveState.Game ? (u > .3f ? u : .3f) : GameConfig.Instance.playerUIMoveSpeed);
         // Snaps onto the target when closer than one step, avoiding overshoot jitter.
         if (Vector2.Distance(transform.localPosition, rPos) > moveSpeed)
             transform.Translate(normalizedDXY.normalized * moveSpeed);
@@ -397,7 +397,7 @@ public class Player : SingleMono<Player>, IFuncHP
     /// </summary>
     void CreateBullet(int count = 1)
     {
-        var aiIns = SingleMono<GamePlayingWindow>.Instance.aiIns;
+        var aiIns = GamePlayingWindow.Instance.aiIns;
         if (count % 2 == 0)
         {
             for (int i = 0; i < count; i += 2)
@@ -454,7 +454,7 @@ public class Player : SingleMono<Player>, IFuncHP
     GameObject CreateBulletAtPos(Vector3 sPos, Vector3 tPos)
     {
         GameObject bulletPrefab = bullet;
-        var w = SingleMono<GamePlayingWindow>.Instance;
+        var w = GamePlayingWindow.Instance;
         if (w.buffProcess_forceHit == null)
         {
             if (w.buffProcess_moneyShot != null && w.buffProcess_fireDamageAdd != null)
@@ -491,7 +491,7 @@ public class Player : SingleMono<Player>, IFuncHP
         }
         var bulletIns = Instantiate(bulletPrefab);
         bulletIns.gameObject.SetActive(true);
-        bulletIns.transform.SetParent(SingleMono<GameArea>.Instance.transform);
+        bulletIns.transform.SetParent(GameArea.Instance.transform);
         // Spawns 20% of the way to the target and moves along the remaining direction, so side
         // bullets spread out from the fire point.
         sPos = bulletIns.transform.position = Vector3.Lerp(sPos, tPos, .2f);
@@ -512,7 +512,7 @@ public class Player : SingleMono<Player>, IFuncHP
         
         activeState = ActiveState.LoseControl;
         
-        SingleMono<GameManager>.Instance.GameFail();
+        GameManager.Instance.GameFail();
     }
     
     
@@ -558,7 +558,7 @@ public class Player : SingleMono<Player>, IFuncHP
         var spriteRender = transform.Find("Head").GetComponentInChildren<SpriteRenderer>();
         if(deathLight) deathLight?.Play();
         
-        SingleMono<GamePlayingWindow>.Instance.virusSpeedEnv.Add(lockVirusMoveOnDeathAni, 0f);
+        GamePlayingWindow.Instance.virusSpeedEnv.Add(lockVirusMoveOnDeathAni, 0f);
         
         for (int i = 0; i <= 5; i++)
         {
@@ -571,21 +571,21 @@ public class Player : SingleMono<Player>, IFuncHP
     {
         if(deathLight) deathLight?.Stop();
         
-        SingleMono<GameManager>.Instance.PlayAudioClipOneShot(deathBoomV, SingletonConfigInResource<GameConfig>.Instance.Voice_roleDeath);
+        GameManager.Instance.PlayAudioClipOneShot(deathBoomV, GameConfig.Instance.Voice_roleDeath);
         yield return new WaitForSecondsRealtime(.38f);
         GameAreaEx.CreateObjInGameArea(deathBoom, transform.position);
-        SingleMono<CameraControl>.Instance.Shock();
+        CameraControl.Instance.Shock();
         // Moves the ship far off screen instead of disabling it, so its coroutines keep running.
         transform.position += Vector3.down * 1000;
         
-        SingleMono<GamePlayingWindow>.Instance.virusSpeedEnv.Remove(lockVirusMoveOnDeathAni);
+        GamePlayingWindow.Instance.virusSpeedEnv.Remove(lockVirusMoveOnDeathAni);
         activeState = ActiveState.LoseControl;
     }
 
     public void DeathReasonShowRelive()
     {
         if(deathLight) deathLight?.Stop();
-        SingleMono<GamePlayingWindow>.Instance.virusSpeedEnv.Remove(lockVirusMoveOnDeathAni);
+        GamePlayingWindow.Instance.virusSpeedEnv.Remove(lockVirusMoveOnDeathAni);
 
     }
 }

@@ -41,7 +41,7 @@ public class SaveData2 : GameD.SaveData
     /// </summary>
     public float HardLvOffsetHP { get => hardLvOffsetHP; 
         set {
-            var range = SingletonConfigInResource<GameConfig>.Instance.HardLevelOffset_Range;
+            var range = GameConfig.Instance.HardLevelOffset_Range;
             hardLvOffsetHP =Mathf.Clamp( value, range.x, range.y);
         } }
 }

@@ -39,7 +39,7 @@ public class SecondWeaponFireBall : SecondWeaponBase
     
     public void FireL()
     {
-        if (SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown)
+        if (Player.Instance.activeState == Player.ActiveState.Game && Player.Instance.keyDown)
         {
             GameAreaEx.CreateObjInGameArea(bulletFireBall, FirePointL.position);
         }
@@ -47,7 +47,7 @@ public class SecondWeaponFireBall : SecondWeaponBase
     
     public void FireR()
     {
-        if (SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown)
+        if (Player.Instance.activeState == Player.ActiveState.Game && Player.Instance.keyDown)
         {
             GameAreaEx.CreateObjInGameArea(bulletFireBall, FirePointR.position);
         }

@@ -16,7 +16,7 @@ public class SecondWeaponFlyPan : SecondWeaponBase
     {
         while (true)
         {
-            if (SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown)
+            if (Player.Instance.activeState == Player.ActiveState.Game && Player.Instance.keyDown)
             {
                 foreach (var fp in firePoints)
                 {

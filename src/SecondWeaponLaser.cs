@@ -16,7 +16,7 @@ public class SecondWeaponLaser : SecondWeaponBase
     {
         while (true)
         {
-            if (SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown)
+            if (Player.Instance.activeState == Player.ActiveState.Game && Player.Instance.keyDown)
             {
                 var b = GameAreaEx.CreateObjInGameArea(bulletPrefab, firePoint.position, transform);
 

@@ -20,7 +20,7 @@ public class SecondWeaponMissile : SecondWeaponBase
         
         while (true)
         {
-            if (SingleMono<Player>.Instance.activeState == Player.ActiveState.Game && SingleMono<Player>.Instance.keyDown)
+            if (Player.Instance.activeState == Player.ActiveState.Game && Player.Instance.keyDown)
             {
                 GameAreaEx.CreateObjInGameArea(bulletPrefab, firePoint.position);
             }

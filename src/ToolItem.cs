@@ -45,7 +45,7 @@ public class ToolItem : MonoBehaviour
     {
         InitMoveDir();
         
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        var cfg = GameConfig.Instance;
         yield return new WaitForSeconds(cfg.toolItemRemindAfter);
         GetComponent<Animator>().Play("Process");
         yield return new WaitForSeconds(cfg.toolItemDisappearAfterRemind);
@@ -99,9 +99,9 @@ public class ToolItem : MonoBehaviour
         {
             // Destroy takes effect at end of frame, so the buff below still runs.
             Destroy(gameObject);
-            SingleMono<GameManager>.Instance.PlayAudioClipOneShot(audioClip, SingletonConfigInResource<GameConfig>.Instance.Voice_gotToolItem);
+            GameManager.Instance.PlayAudioClipOneShot(audioClip, GameConfig.Instance.Voice_gotToolItem);
             
-            var w = SingleMono<GamePlayingWindow>.Instance;
+            var w = GamePlayingWindow.Instance;
             switch (toolType)
             {
                 case ToolType.fireSpeedAdd:

@@ -43,12 +43,12 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     {
         ani = GetComponent<Animator>();
         InitMoveDir();
-        int layer = SingleMono<Creater>.Instance.GetLayerAuto();
+        int layer = Creater.Instance.GetLayerAuto();
         GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = layer;
         srBody.sortingOrder = layer;
         GetComponentInChildren<Canvas>().sortingOrder = layer;
     }
-    private float MoveSpeedBase => SingletonConfigInResource<GameConfig>.Instance.virusBaseSpeed;
+    private float MoveSpeedBase => GameConfig.Instance.virusBaseSpeed;
     private void InitMoveDir(int p = 0, bool downElseUp = true, bool forceSet = false)
     {
         if (moveDirInited && !forceSet)
@@ -84,9 +84,9 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     {
         get
         {
-            float b = Time.time - lastTimeBeHit < SingletonConfigInResource<GameConfig>.Instance.virusBeHitSlowDuring ? SingletonConfigInResource<GameConfig>.Instance.virusBeHitSlowValue : 1f;
-            float s = SingletonConfigInResource<GameConfig>.Instance.virusSizeLevels[SizeLevel - 1].speedP;
-            return b * s * MoveSpeedBase * speedsBuff.TotalValueMultiply * SingleMono<GamePlayingWindow>.Instance.virusSpeedEnv.TotalValueMultiply;
+            float b = Time.time - lastTimeBeHit < GameConfig.Instance.virusBeHitSlowDuring ? GameConfig.Instance.virusBeHitSlowValue : 1f;
+            float s = GameConfig.Instance.virusSizeLevels[SizeLevel - 1].speedP;
+            return b * s * MoveSpeedBase * speedsBuff.TotalValueMultiply * GamePlayingWindow.Instance.virusSpeedEnv.TotalValueMultiply;
         }
     }
     public ulong Hp
@@ -107,12 +107,12 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     }
     private Color GetColorCur()
     {
-        ulong against = SingleMono<Player>.Instance.FireDamage * (ulong)SingleMono<Player>.Instance.FireSpeed;
+        ulong against = Player.Instance.FireDamage * (ulong)Player.Instance.FireSpeed;
         float f = (float)Hp / (float)against;
         Color c, d;
         c = d = Color.white;
         float p = 0;
-        var strs = SingletonConfigInResource<GameConfig>.Instance.colorHpStrs;
+        var strs = GameConfig.Instance.colorHpStrs;
 
         for (int i = strs.Length - 1; i >= 0; i--)
         {
@@ -136,7 +136,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         get => sizeLevel; set
         {
             sizeLevel = value;
-            SizeLevelNode.localScale = Vector3.one * SingletonConfigInResource<GameConfig>.Instance.virusSizeLevels[sizeLevel + sizeLevelOffset - 1].scale * SingleMono<GamePlayingWindow>.Instance.virusSizeEnv.TotalValueMultiply;
+            SizeLevelNode.localScale = Vector3.one * GameConfig.Instance.virusSizeLevels[sizeLevel + sizeLevelOffset - 1].scale * GamePlayingWindow.Instance.virusSizeEnv.TotalValueMultiply;
         }
     }
     private void OnCollisionEnter2D(Collision2D collision)
@@ -161,11 +161,11 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         }
         else if (tag == "WallD")
         {
-            SingleMono<GameArea>.Instance.ResetVirusToTop(this);
+            GameArea.Instance.ResetVirusToTop(this);
         }
         else if (tag == "Player")
         {
-            SingleMono<Player>.Instance.Damage(1);
+            Player.Instance.Damage(1);
         }
     }
     private void OnCollisionStay2D(Collision2D collision)
@@ -252,7 +252,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     Coroutine BeHitProcess_ins;
     private IEnumerator BeHitProcess()
     {
-        var cfg = SingletonConfigInResource<GameConfig>.Instance;
+        var cfg = GameConfig.Instance;
         var v2_sr = srBody.transform.localScale;
         var dv2_sr = -cfg.virusShrinkRange * Vector2.one / SizeLevelNode.localScale.x + (Vector2)v2_sr;
         float t = 0;
@@ -295,10 +295,10 @@ public class VirusCommon : MonoBehaviour,IFuncHP
                 Drop();
             }
             {
-                var gm = SingleMono<GameManager>.Instance;
+                var gm = GameManager.Instance;
                 if (gm.toolItemDropLeft > 0)
                 {
-                    var gc = SingletonConfigInResource<GameConfig>.Instance;
+                    var gc = GameConfig.Instance;
                     if (UnityEngine.Random.Range(0f, 1f) < gc.toolItemChance)
                     {
 
@@ -311,7 +311,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
 
                         for (int i = 0; i < dropCount; i++)
                         {
-                            var a = SingleMono<GameManager>.Instance.saveData.curLevel;
+                            var a = GameManager.Instance.saveData.curLevel;
                             var index = a > gc.toolItems.Length - 4 ? UnityEngine.Random.Range(0, gc.toolItems.Length) : a - 1;
                             GameAreaEx.CreateObjInGameArea(gc.toolItems[index].toolItem, transform.position);
                         }
@@ -319,17 +319,17 @@ public class VirusCommon : MonoBehaviour,IFuncHP
                 }
             }
             CreateEffect(deathEffect);
-            SingleMono<GameManager>.Instance.PlayAudioClipOneShot(audioClip, SingletonConfigInResource<GameConfig>.Instance.Voice_virusDeath);
-            SingleMono<GameBac>.Instance.Shock();
-            SingleMono<GameArea>.Instance.Shock();
-            SingleMono<GameManager>.Instance.NativeShock(0.02f);
+            GameManager.Instance.PlayAudioClipOneShot(audioClip, GameConfig.Instance.Voice_virusDeath);
+            GameBac.Instance.Shock();
+            GameArea.Instance.Shock();
+            GameManager.Instance.NativeShock(0.02f);
             if (DropMoney != 0)
             {
-                SingleMono<GameManager>.Instance.LevelMoneyAddWithEffect(DropMoney, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara { beginPos = transform.position, beginPosIsScreenPos = false, effectCount = DropEffectCount });
+                GameManager.Instance.LevelMoneyAddWithEffect(DropMoney, SaveData.MoneyEffect.FlyMoney, new SaveData.MoneyChangePara { beginPos = transform.position, beginPosIsScreenPos = false, effectCount = DropEffectCount });
             }
         }
         onGotDamage?.Invoke();
-        SingleMono<Creater>.Instance.VirusGotDamage(damageR);
+        Creater.Instance.VirusGotDamage(damageR);
     }
     public Action onGotDamage;
 
@@ -380,7 +380,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     internal int spliteCount = 2;
     public void Split()
     {
-        SingleMono<GameManager>.Instance.StartCoroutine(SpliteProcess());
+        GameManager.Instance.StartCoroutine(SpliteProcess());
     }
     public Action onSpliteEnd;
     public Action onDropEnd;
@@ -389,8 +389,8 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         for (int i = 0; i < spliteCount; i++)
         {
             VirusCommon v = Instantiate(prefab);
-            v.transform.SetParent(SingleMono<Creater>.Instance.transform);
-            SingleMono<Creater>.Instance.VirusBorn(v);
+            v.transform.SetParent(Creater.Instance.transform);
+            Creater.Instance.VirusBorn(v);
             v.transform.position = transform.position;
             v.transform.rotation = Quaternion.Euler(Vector3.forward * UnityEngine.Random.Range(1, 360));
             int p = 0;
@@ -408,7 +408,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         if (spliteEndDestroy)
             Destroy(gameObject);
 
-        SingleMono<Creater>.Instance.VirusDeath(this);
+        Creater.Instance.VirusDeath(this);
         yield break;
     }
     void Drop()
@@ -416,6 +416,6 @@ public class VirusCommon : MonoBehaviour,IFuncHP
         onDropEnd?.Invoke();
         if (dropEndDestroy)
             Destroy(gameObject);
-        SingleMono<Creater>.Instance.VirusDeath(this);
+        Creater.Instance.VirusDeath(this);
     }
 }
