@@ -79,7 +79,7 @@ public class GameConfig : SingletonConfigInResource<GameConfig>
     /// <summary>
     /// Clamp range (min, max) for the difficulty HP multiplier in the save data.
     /// </summary>
-    public UnityEngine.Vector2 HardLevelOffset_Range=new UnityEngine.Vector2(0.8f,2);
+    public Vector2 HardLevelOffset_Range=new Vector2(0.8f,2);
     public float toolItemChance;
     public float toolItemDoubleChance;
     public int toolItem_maxLevelDrop=15;
@@ -111,8 +111,8 @@ public class GameConfig : SingletonConfigInResource<GameConfig>
     [Header("TimeMoney")]
     public float timeMoney_everySecondGotOne = 10;
     public int timeMoney_maxHour = 24;
-    public UnityEngine.Vector3 Shock_strength;
-    public UnityEngine.Vector3 Shock_strengthBac;
+    public Vector3 Shock_strength;
+    public Vector3 Shock_strengthBac;
     [Header("Shock")]
     public float Shock_during = 1.5f;
     public int Shock_force = 10;

@@ -75,7 +75,7 @@ IEnumerator TickCountDown()
         // Interval in minutes per energy point, e.g. 0.2 gives 5, so 5:00; 0.3 gives 3.33, so
         // 3:20.
         var time = 1 / GameConfig.Instance.minuteRecover;
-        int minCount = (int)time / 1;
+        int minCount = (int)time;
         int secCount = (int)((time % 1) * 60);
 
         var all = new TimeSpan(0, minCount, secCount);
@@ -205,7 +205,7 @@ IEnumerator TickCountDown()
             TJGsa.LevelFail(new TJGsa.Param { id = "level" + GameManager.Instance.saveData.curLevel });
         }
     }
-    internal UnityEngine.Vector2Int RandomGiftProcess=new UnityEngine.Vector2Int(0,5);
+    internal Vector2Int RandomGiftProcess=new Vector2Int(0,5);
     internal int leftReliveChance = 1;
     public void GameFail()
     {

@@ -133,7 +133,6 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_fireSpeed = i;
-        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshFireSpeed();
     }
     public void DevFireSpeed()
@@ -179,7 +178,6 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_fireDamage = i;
-        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshFireDamage();
     }
     public void DevFireDamage()
@@ -223,7 +221,6 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_coinValue = i;
-        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshCoinValue();
     }
     public void DevSetCoinValue()
@@ -266,7 +263,6 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     {
         var i = (int)v;
         GameManager.Instance.saveData.dLv_coinValue2 = i;
-        var d = GameConfig.Instance.developDataSet[i - 1];
         FreshCoinValue2();
     }
     public void DevSetCoinValue2()
@@ -425,8 +421,6 @@ public class GameMenuWindow : GameWindowBase<GameMenuWindow>
     IEnumerator TimeMoneyBeat()
     {
         var cfg = GameConfig.Instance;
-        var sd = GameManager.Instance.saveData;
-        var gm = GameManager.Instance;
         float t;
         FreshTimeMoneyShow();
 

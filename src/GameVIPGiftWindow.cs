@@ -67,8 +67,6 @@ public class GameVIPGiftWindow : GameWindowBase<GameVIPGiftWindow>
     void Start()
     {
         ClaimButton.onClick.AddListener(Claim);
-
-        var data = GameManager.Instance.saveData;
     }
     private void Claim()
     {

@@ -238,7 +238,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
             gfes.Add(f);
     }
     private ulong dropMoney;
-    internal ulong DropMoney { get => dropMoney; set => dropMoney = (ulong)(value > 0 ? (long)value : 1); }
+    internal ulong DropMoney { get => dropMoney; set => dropMoney = value > 0 ? value : 1; }
     private int dropEffectCount;
     internal int DropEffectCount { get => dropEffectCount; set => dropEffectCount = value > 0 ? value : 1; }
 
@@ -349,7 +349,7 @@ public class VirusCommon : MonoBehaviour,IFuncHP
     public ParticleSystem hitEffect2;
     public ParticleSystem deathEffect;
 
-    public Color EffectColor = UnityEngine.Color.white;
+    public Color EffectColor = Color.white;
     public ParticleSystem CreateEffect(ParticleSystem ps, bool setScale = true)
     {
         var pp = Instantiate(ps);
