@@ -10,8 +10,8 @@ using UnityEngine;
 using Xunit;
 using Paid = VELMENEX.DevKit.EventType;
 
-/// <summary>Jobs 11-20 of GAPS.md section 6, played through the scene as a user would.</summary>
-public class JobTests2 : SceneTest
+/// <summary>Passes, rewards, the shop, VIP, settings, tutorials and the listener, played through the scene as a user would.</summary>
+public class RewardShopAndSettingTests : SceneTest
 {
     /// <summary>Runs the game in half-second steps until the condition holds or the time is up.</summary>
     static bool Until(Func<bool> done, float seconds)
@@ -37,7 +37,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job11_PassesGoBackToMenuThroughRatingPromptAndEveryFifthARandomGift()
+    public void PassesGoBackToMenuThroughRatingPromptAndEveryFifthARandomGift()
     {
         // The rating prompt comes after level 7. Five levels in a row: a fast, strong gun keeps the
         // ship alive through them.
@@ -89,7 +89,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job12_ShopGivesGemsOnlyForPaidPurchasesAndRestoresPendingOnesAtStart()
+    public void ShopGivesGemsOnlyForPaidPurchasesAndRestoresPendingOnesAtStart()
     {
         var gems = Save.Money2;
         Assert.True(Click("ToGameShop"));
@@ -109,7 +109,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job13_VipClaimsItsDailyGiftOncePerDay()
+    public void VipClaimsItsDailyGiftOncePerDay()
     {
         Save.VIPEndDay = DateTime.Now.DayOfYear + 3;
         var gems = Save.Money2;
@@ -131,7 +131,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job14_DayGiftOffersAfterAFailAtLevelTenAndGivesGemsAndEnergyWhenPaid()
+    public void DayGiftOffersAfterAFailAtLevelTenAndGivesGemsAndEnergyWhenPaid()
     {
         Save.curLevel = 10;
         Assert.True(Click("ClickPlay"));
@@ -153,7 +153,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job15_WatchedAdGivesGemsAndHidesTheBuyButtonForItsCooldown()
+    public void WatchedAdGivesGemsAndHidesTheBuyButtonForItsCooldown()
     {
         var gems = Save.Money2;
         Assert.True(Click("OpenBuyMoney2Window"));
@@ -169,7 +169,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job16_SettingsAreSavedAndVirusDeathsVibrateOnlyWithShakeOn()
+    public void SettingsAreSavedAndVirusDeathsVibrateOnlyWithShakeOn()
     {
         Assert.True(Click("ShowSetting"));
         Assert.True(Click("Shake"));
@@ -190,7 +190,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job17_TheUpgradeTutorialAfterTheFirstPassThenTheNewWeaponsOnceUnlockedPaidFromTheLevelsCoins()
+    public void TheUpgradeTutorialAfterTheFirstPassThenTheNewWeaponsOnceUnlockedPaidFromTheLevelsCoins()
     {
         // A new player's ship and coins.
         PlayLevel(strong: false);
@@ -223,7 +223,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job18_AdPayAndInternalToolVisibilityPromoIconAndBackKeyQuits()
+    public void AdPayAndInternalToolVisibilityPromoIconAndBackKeyQuits()
     {
         Assert.False(Click("TestPassLevel"));
         Assert.False(Click("AdsClick"));
@@ -250,7 +250,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public void Job19_MenuPreviewShootsDecorationsShuffleAndClicksSound()
+    public void MenuPreviewShootsDecorationsShuffleAndClicksSound()
     {
         var menu = GameMenuWindow.Instance.transform;
         Wait(1);
@@ -277,7 +277,7 @@ public class JobTests2 : SceneTest
     }
 
     [Fact]
-    public async Task Job20_UdpListenerLogsAReceivedBroadcast()
+    public async Task UdpListenerLogsAReceivedBroadcast()
     {
         Engine.Reset();
         Host.Build(true);

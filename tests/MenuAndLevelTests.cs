@@ -58,11 +58,11 @@ public abstract class PlayScene : SceneTest
     }
 }
 
-/// <summary>Jobs 1-10 of GAPS.md section 6, through the scene as a user plays them.</summary>
-public class JobTests1 : PlayScene
+/// <summary>The menu's upgrades, exchanges and claims, and the play of a level, through the scene as a user plays them.</summary>
+public class MenuAndLevelTests : PlayScene
 {
     [Fact]
-    public void Job01_StartShowsTheMenuSavesAndCountsTheLoginStreak()
+    public void StartShowsTheMenuSavesAndCountsTheLoginStreak()
     {
         Assert.Equal("1", Shown("LevelCur"));
         Assert.Contains("[TJSDK] setup", Log);
@@ -87,7 +87,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job02_EnergyRecoversOfflineAndCountsDownIsSpentByPlayAndBoughtWithGems()
+    public void EnergyRecoversOfflineAndCountsDownIsSpentByPlayAndBoughtWithGems()
     {
         Save.Energy = 0;
         Save.Money2 = 2;
@@ -115,7 +115,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job03_TheFourUpgradesCostCoinsRaiseTheirLevelsAndReachTheLevel()
+    public void TheFourUpgradesCostCoinsRaiseTheirLevelsAndReachTheLevel()
     {
         var row = GameConfig.Instance.developDataSet[0];
         Save.Money = 1000;
@@ -146,7 +146,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job04_SecondWeaponIsChosenWhenUnlockedUpgradedUpToTheMainLevelAndFires()
+    public void SecondWeaponIsChosenWhenUnlockedUpgradedUpToTheMainLevelAndFires()
     {
         var flyPan = GameConfigWeapon2.Instance.devStars[1];
         Save.Money = 1000;
@@ -173,7 +173,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job05_OfflineIncomeAccruesAndIsClaimedOnceOrThreefoldAfterAnAd()
+    public void OfflineIncomeAccruesAndIsClaimedOnceOrThreefoldAfterAnAd()
     {
         Save.lastClaimTimeMoney = DateTime.Now.AddSeconds(-1000).ToString();
         Save.Save();
@@ -210,7 +210,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job06_GemsBuyFiveHundredCoinValuesEach()
+    public void GemsBuyFiveHundredCoinValuesEach()
     {
         Save.Money2 = 10;
         Assert.True(Click("OpenMoney2ToMoneyWindow"));
@@ -228,7 +228,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job07_AStrongShipPassesTheLevelAndKeepsItsCoins()
+    public void AStrongShipPassesTheLevelAndKeepsItsCoins()
     {
         Save.dLv_fireDamage = 100;
         Play();
@@ -242,7 +242,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job08_FirstLevelHelpFreezesVirusesAndReleasingSlowsTime()
+    public void FirstLevelHelpFreezesVirusesAndReleasingSlowsTime()
     {
         Input.SetTouch(Finger);
         Assert.True(Click("ClickPlay"));
@@ -272,7 +272,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job09_EachToolItemGivesItsEffectForItsTime()
+    public void EachToolItemGivesItsEffectForItsTime()
     {
         var during = new[] { "28", "0.2", "BulletGold(Clone)", "BulletDamage(Clone)", "True", "1.5", "7.5", "1.7", "F_Bullet(Clone)", "True" };
         foreach (ToolItem.ToolType type in Enum.GetValues(typeof(ToolItem.ToolType)))
@@ -342,7 +342,7 @@ public class JobTests1 : PlayScene
     }
 
     [Fact]
-    public void Job10_ADeadShipRelivesOnceByGemsOrAdThenFailsForReal()
+    public void ADeadShipRelivesOnceByGemsOrAdThenFailsForReal()
     {
         // Tough viruses that only drop a debuff, so the ship does not clear the level while running into them.
         Save.curLevel = 6;
